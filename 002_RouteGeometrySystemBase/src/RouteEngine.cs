@@ -143,9 +143,9 @@ namespace RouteGeometry.SystemBase
                 if (currentRouteMeters >= stageInfos[i].RouteMeters)
                 {
                     double stageStart = stageInfos[i].RouteMeters;
-                    // The last stage has no following stage, so its end equals its start and the
-                    // distance to its end turns negative once the runner passes it.
-                    double stageEnd = (i + 1 < stageInfos.Count) ? stageInfos[i + 1].RouteMeters : stageStart;
+                    // A stage ends where the next one starts; the last one ends at the route's end,
+                    // which its length reaches.
+                    double stageEnd = (i + 1 < stageInfos.Count) ? stageInfos[i + 1].RouteMeters : stageStart + stageInfos[i].StageLengthMeters;
 
                     return new StageProgressInfo
                     {

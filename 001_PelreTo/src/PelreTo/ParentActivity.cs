@@ -92,6 +92,22 @@ namespace PelreTo
         void RegisterButtons()
         {
             {
+                Button btn = FindViewById<Button>(Resource.Id.FollowRunner);
+                btn.Click += delegate
+                {
+                    ButtonClick(MainActivityButtons.FollowRunner);
+                };
+            }
+
+            {
+                Button btn = FindViewById<Button>(Resource.Id.RecordStagetimes);
+                btn.Click += delegate
+                {
+                    ButtonClick(MainActivityButtons.RecordStagetimes);
+                };
+            }
+
+            {
                 Button btn = FindViewById<Button>(Resource.Id.WhereAmI);
                 btn.Click += delegate
                 {

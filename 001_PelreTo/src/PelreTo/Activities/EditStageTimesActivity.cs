@@ -393,9 +393,8 @@ namespace PelreTo.Activities
             builder.SetTitle("Warning");
             builder.SetPositiveButton("Yes", (senderAlert, args) =>
             {
-                // This clears SplitTimes rather than the StartTime and FinishTime of the stage
-                // record, which is what Save writes to.
-                Globals.SplitTimes[LegId] = DateTime.MinValue;
+                // The recorded finish is cleared back to the stage's start, so no runner time shows.
+                Globals.AllStageLengthsAndTimes[LegId].FinishTime = Globals.AllStageLengthsAndTimes[LegId].StartTime;
                 Globals.SaveStageTimes();
                 Finish();
             });

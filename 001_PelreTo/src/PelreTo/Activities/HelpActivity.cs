@@ -1,5 +1,4 @@
 using PelreTo.Containers;
-using PelreTo.TabDays;
 
 namespace PelreTo.Activities;
 

@@ -431,8 +431,8 @@ namespace PelreTo.Activities
 
             builder.SetPositiveButton("Yes", (senderAlert, args) =>
             {
-                // DateTime.MinValue is the value stored for a cleared start time.
-                Globals.AllStageLengthsAndTimes[LegId].StartTime = DateTime.MinValue;
+                // A cleared start time is now, as a fresh stage times file holds it.
+                Globals.AllStageLengthsAndTimes[LegId].StartTime = DateTime.Now;
                 // The change is saved before the activity closes so it is kept once this screen is
                 // gone.
                 Globals.SaveStageTimes();

@@ -429,9 +429,9 @@ namespace PelreTo.Classes
             if (_RouteEngine == null)
             _RouteEngine = new RouteEngine(SnapConfig);
 
-            // Add throws if TeamName is already present, so a second call fails here after the
-            // engine already exists.
-            PreviousStageProgressDataDictionary.Add(TeamName, new CurrentStageProgressData());
+            // The indexer replaces the entry of an earlier start, so a second call (the app
+            // started again in the same process) starts the team's progress afresh.
+            PreviousStageProgressDataDictionary[TeamName] = new CurrentStageProgressData();
 
 	        // Initialize the RoutEngine library
             string kmlFileString = GetKMLStringFromResourceSync();
@@ -655,7 +655,8 @@ namespace PelreTo.Classes
 
                     var distanceToStageEnd = stageOfCurrentPoint.DistanceToStageEndMiles;
 
-                    retval.StageIndex = stageIndex;
+                    // StageIndex counts stages from 1, as LoadStageTimes and StageName do.
+                    retval.StageIndex = stageIndex + 1;
                     retval.Length = _RouteEngine.StageRouteInfos[stageIndex].StageLengthMiles;
                     retval.DistanceToFinish = stageOfCurrentPoint.DistanceToStageEndMiles;
                     // -1 marks a missing heading.

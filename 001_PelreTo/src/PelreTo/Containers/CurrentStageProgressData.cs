@@ -29,7 +29,7 @@ namespace PelreTo.Containers
         public double Length { get; set; }
         public double DistanceToFinish { get; set; }
         public int StageIndex { get; set; }
-        public int RelayLegIndex { get { return StageIndex; } }
+        public int RelayLegIndex { get { return StageIndex - 1; } }
         public FixedRoute.GeoPoint CurrentLocation { get; set; }
         public DateTime CurrentTime { get; set; }
         public DateTime StartTime { get; set; }
@@ -97,9 +97,9 @@ namespace PelreTo.Containers
         {
             get
             {
-                // Divides the total length by the elapsed minutes, which gives miles per minute
-                // even though the name says minutes per mile. A zero elapsed time gives infinity.
-                return Length / TimeSinceStart.TotalMinutes;
+                // Divides the elapsed minutes by the miles run so far. No distance run yet gives
+                // infinity.
+                return TimeSinceStart.TotalMinutes / DistanceToStart;
             }
 
         }
@@ -134,7 +134,7 @@ namespace PelreTo.Containers
             {
                 // Splits a minute total into hours, minutes and seconds. For example, 95.5 minutes
                 // becomes 1 h, 35 min, 30 s. Convert.ToInt32 rounds, so 35.6 minutes becomes 36.
-                double totalTime = DistanceToFinish / this.AveragePaceMinutesPerMile;
+                double totalTime = DistanceToFinish * this.AveragePaceMinutesPerMile;
                 double hr = Math.Truncate(totalTime / 60);
                 totalTime = totalTime - hr * 60;
                 double seconds = totalTime - Math.Truncate(totalTime);

@@ -1,0 +1,10 @@
+global using System;
+global using System.Threading;
+global using Android.App;
+global using Android.Content;
+global using Android.Content.PM;
+global using Android.Views;
+global using Android.Widget;
+global using AppCompatActivity = AndroidX.AppCompat.App.AppCompatActivity;
+global using Bundle = Android.OS.Bundle;
+global using Environment = System.Environment;
