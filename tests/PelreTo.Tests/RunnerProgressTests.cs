@@ -1,0 +1,41 @@
+using System;
+using Android.App;
+using PelreTo.Classes;
+using Xunit;
+
+namespace PelreTo.Tests
+{
+    /// <summary>
+    /// Follow Runner's figures, which both GPS fixes and the demo take from
+    /// Globals.UpdateRouteEngineLocation.
+    /// </summary>
+    public class RunnerProgressTests
+    {
+        [Fact]
+        public void InTheLastStageTheStageNumberIs20AndTheFinishIsAhead()
+        {
+            Device phone = Phone.Start();
+            phone.Run("tap FollowRunner");
+
+            string screen = phone.Run("gps " + Phone.Stage20);
+
+            Assert.Equal("Stage 20", Phone.Field(screen, "tv_stageNumber"));
+            Assert.Equal("2.00", Phone.Field(screen, "tv_stageDistanceToStart"));
+            Assert.True(double.Parse(Phone.Field(screen, "tv_stageDistanceToFinish")) > 1);
+        }
+
+        [Fact]
+        public void AveragePaceIsTheMinutesPerMileRunSinceTheStageStart()
+        {
+            Device phone = Phone.Start();
+            phone.Run("tap FollowRunner");
+            // As Set Race Start Time would store it, just before the fix so that no second passes.
+            Globals.AllStageLengthsAndTimes[0].StartTime = DateTime.Now.AddMinutes(-9);
+
+            string screen = phone.Run("gps " + Phone.Stage1Mile1);
+
+            Assert.Equal("0:09:00", Phone.Field(screen, "tv_stageTimeSinceStart"));
+            Assert.Equal("9:00", Phone.Field(screen, "tv_stageAveragePace"));
+        }
+    }
+}
