@@ -221,8 +221,6 @@ namespace AndroidX.AppCompat.App
 			this.toolbar = toolbar;
 		}
 
-		internal bool HomeAsUp;
-
 		public string Title
 		{
 			get => toolbar.Title;
@@ -231,7 +229,6 @@ namespace AndroidX.AppCompat.App
 
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
 		{
-			HomeAsUp = showHomeAsUp;
 		}
 
 		public void SetHomeButtonEnabled(bool enabled)
