@@ -44,6 +44,7 @@ namespace PelreTo.Tests
             demo = phone.Show();
             Thread.Sleep(1500);
             Assert.Equal(Distances(demo), Distances(phone.Show()));
+            Assert.Contains("[LightGreen]", Phone.Row(phone.Run("gps " + Phone.Stage10), 10));
 
             Assert.Equal(HelpText.WhereAmIActivity, Phone.Field(phone.Run("menu menu_rover_help"), "textView_Help"));
         }
@@ -60,13 +61,14 @@ namespace PelreTo.Tests
             Assert.Equal("1.00", Phone.Field(screen, "tv_stageDistanceToStart"));
             Assert.Equal((Globals.StageLengths[0] - 1).ToString("#0.00"), Phone.Field(screen, "tv_stageDistanceToFinish"));
             Assert.StartsWith("0:00:0", Phone.Field(screen, "tv_stageTimeSinceStart"));
-            Assert.NotEmpty(Phone.Field(screen, "tv_stageCurrentPace"));
+            Assert.Equal("9:00", Phone.Field(screen, "tv_stageCurrentPace"));
             Assert.Equal("35.5929, -116.2328", Phone.Field(screen, "tv_stageLatLong"));
 
             string off = phone.Run("gps " + Phone.OffCourse);
             Assert.Equal("35.9623, -116.4827", Phone.Field(off, "tv_stageLatLong"));
             Assert.Equal(screen.Replace("35.5929, -116.2328", ""), off.Replace("35.9623, -116.4827", ""));
 
+            phone.Run("menu menu_start_demo");
             phone.Run("menu menu_start_demo");
             Thread.Sleep(2500);
             string demo = phone.Run("menu menu_pause_demo");
@@ -75,7 +77,10 @@ namespace PelreTo.Tests
             Assert.Equal(demo, phone.Show());
             phone.Run("menu menu_resume_demo");
             Thread.Sleep(1500);
-            Assert.NotEqual(Phone.Field(demo, "tv_stageLatLong"), Phone.Field(phone.Run("menu menu_stop_demo"), "tv_stageLatLong"));
+            string stopped = phone.Run("menu menu_stop_demo");
+            Assert.NotEqual(Phone.Field(demo, "tv_stageLatLong"), Phone.Field(stopped, "tv_stageLatLong"));
+            Thread.Sleep(1500);
+            Assert.Equal(stopped, phone.Show());
 
             Assert.Equal(HelpText.FollowRunnerActivity, Phone.Field(phone.Run("menu menu_Help"), "textView_Help"));
         }

@@ -599,13 +599,13 @@ public class FollowRunnerActivity : AppCompatActivity
 	/// </summary>
 	private void StartDemo()
 	{
+		PauseDemo();
 		ProcessGpsUpdates = false;
 		_DemoStartTime = DateTime.Now;
 		_RouteEngineDemoPointIndex = 0;
 
 		TimerCallback tcb = GetRouteEngineDemoPoint;
 		periodMs = 1000 / demoUpdateRate;
-		// Any existing timer is replaced without being disposed first.
 		_Timer = new Timer(tcb, null, startDelayMs, periodMs);
 	}
 

@@ -298,9 +298,8 @@ namespace PelreTo.Activities
                 e.Location.Latitude,
                 e.Location.Longitude, e.Location.Bearing);
 
-            // While the demo has ever been started, ProcessGpsUpdates stays false (StartDemo and
-            // StopDemo both clear it and nothing here sets it back), so live fixes are ignored for
-            // the rest of this activity's life.
+            // StartDemo clears ProcessGpsUpdates and StopDemo sets it again, so live fixes are
+            // ignored only while the demo runs.
             if (ProcessGpsUpdates)
             {
                 UpdateRouteEngineLocation(geoPoint);
@@ -551,6 +550,7 @@ namespace PelreTo.Activities
         /// </summary>
         private void StartDemo()
         {
+            PauseDemo();
             ProcessGpsUpdates = false;
 
             _DemoStartTime = DateTime.Now;
@@ -597,7 +597,7 @@ namespace PelreTo.Activities
                 _Timer = null;
             }
 
-            ProcessGpsUpdates = false;
+            ProcessGpsUpdates = true;
         }
 
         private void ResetDemo()

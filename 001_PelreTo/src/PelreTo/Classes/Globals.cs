@@ -670,8 +670,9 @@ namespace PelreTo.Classes
                     var distance = retval.DistanceToStart - PreviousStageProgressDataDictionary[teamId].DistanceToStart;
 
                     // Example: 0.5 mi covered over 4.5 minutes gives a pace of 9 min/mi. With no
-                    // forward progress, the pace falls back to 9.0.
-                    if (distance > 0.0)
+                    // forward progress, or on the first fix (the seeded entry holds no time),
+                    // the pace falls back to 9.0.
+                    if (distance > 0.0 && PreviousStageProgressDataDictionary[teamId].CurrentTime != DateTime.MinValue)
                     {
 	                    var timeSpan = retval.CurrentTime.Subtract(PreviousStageProgressDataDictionary[teamId].CurrentTime);
 	                    var pace = timeSpan.TotalMinutes / distance;
