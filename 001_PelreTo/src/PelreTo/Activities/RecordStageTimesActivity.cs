@@ -181,22 +181,14 @@ namespace PelreTo.Activities
         }
 
         /// <summary>
-        /// Keeps the current times in the backup file, then gives every stage a start and finish
-        /// of now, not paused, as a fresh stage times file holds them.
+        /// Keeps the current times in the backup file, then writes a fresh stage times file and
+        /// loads it into the same list the adapter shows.
         /// </summary>
         private void ClearAllTimes()
         {
             Globals.SaveStageTimesBackup();
-
-            DateTime now = DateTime.Now;
-            foreach (CurrentStageProgressData stage in Globals.AllStageLengthsAndTimes)
-            {
-                stage.StartTime = now;
-                stage.FinishTime = now;
-                stage.Paused = false;
-            }
-
-            Globals.SaveStageTimes();
+            Globals.CreateStageTimesDataFile();
+            Globals.LoadStageTimes();
             Adapter.NotifyDataSetChanged();
         }
 
