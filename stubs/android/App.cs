@@ -299,6 +299,8 @@ namespace AndroidX.Core.App
 		public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
 		{
 			Android.App.Device.Current.Prompt = (activity, permissions, requestCode);
+			// The prompt covers the activity, which pauses until it is answered.
+			Android.App.Device.Current.Post(activity.Pause);
 		}
 	}
 }

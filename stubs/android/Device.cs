@@ -303,6 +303,8 @@ namespace Android.App
 					Granted.UnionWith(prompt.permissions);
 				var results = prompt.permissions.Select(p => allow ? Permission.Granted : Permission.Denied).ToArray();
 				prompt.activity.OnRequestPermissionsResult(prompt.requestCode, prompt.permissions, results);
+				if (prompt.activity == Top)
+					prompt.activity.Resume();
 			});
 		}
 

@@ -13,6 +13,18 @@ namespace PelreTo.Tests
             return string.Join(",", Enumerable.Range(1, 20).Select(r => Phone.Field(Phone.Row(screen, r), "StageDistanceView")));
         }
 
+        /// <summary>
+        /// Leaves a screen whose demo was just started, before its first tick, and checks that no
+        /// demo point reaches the route engine afterwards.
+        /// </summary>
+        static void AssertTheDemoEndsWithTheScreen(Device phone, string leave)
+        {
+            phone.Run(leave);
+            object last = Globals.PreviousStageProgressDataDictionary[Globals.TeamName];
+            Thread.Sleep(2500);
+            Assert.Same(last, Globals.PreviousStageProgressDataDictionary[Globals.TeamName]);
+        }
+
         [Fact]
         public void WhereAmIShowsEveryStageAndFollowsFixesAndTheDemo()
         {
@@ -47,6 +59,9 @@ namespace PelreTo.Tests
             Assert.Contains("[LightGreen]", Phone.Row(phone.Run("gps " + Phone.Stage10), 10));
 
             Assert.Equal(HelpText.WhereAmIActivity, Phone.Field(phone.Run("menu menu_rover_help"), "textView_Help"));
+            phone.Run("back");
+            phone.Run("menu startDemo");
+            AssertTheDemoEndsWithTheScreen(phone, "back");
         }
 
         [Fact]
@@ -83,6 +98,9 @@ namespace PelreTo.Tests
             Assert.Equal(stopped, phone.Show());
 
             Assert.Equal(HelpText.FollowRunnerActivity, Phone.Field(phone.Run("menu menu_Help"), "textView_Help"));
+            phone.Run("back");
+            phone.Run("menu menu_start_demo");
+            AssertTheDemoEndsWithTheScreen(phone, "menu home");
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.App;
 using PelreTo.Classes;
 using Xunit;
@@ -112,6 +113,19 @@ namespace PelreTo.Tests
             string screen = phone.Run("dialog OK");
             Assert.Equal("", Phone.Field(Phone.Row(screen, 1), "RunnerTimeView"));
             Assert.Equal("1:00:00", Phone.Field(Phone.Row(phone.Run("menu reloadBackup"), 1), "RunnerTimeView"));
+            Assert.Equal(HourAgo, Reloaded(0).start);
+        }
+
+        [Fact]
+        public void AMissingFileLeavesTheBackupWholeAndAShortFileLoadsEveryStage()
+        {
+            Phone.WriteStageTimes(HourAgo, HourAgo.AddHours(1));
+            File.Move(Phone.StageTimesFile, Path.Combine(Globals.ApplicationFolder, Globals.StageTimesDataBackupFile), true);
+            Device phone = Phone.Start(deleteStageTimes: false);
+            phone.Run("tap RecordStagetimes");
+            Assert.Equal("1:00:00", Phone.Field(Phone.Row(phone.Run("menu reloadBackup"), 1), "RunnerTimeView"));
+
+            File.WriteAllLines(Phone.StageTimesFile, File.ReadAllLines(Phone.StageTimesFile).Take(10));
             Assert.Equal(HourAgo, Reloaded(0).start);
         }
 

@@ -43,6 +43,7 @@ namespace PelreTo
         }
 
         bool LoadFixedRouteData = true;
+        bool LocationDenied = false;
         bool m_UseActionBar = true;
         bool m_UseOptionsMenu = true;
 
@@ -221,10 +222,11 @@ namespace PelreTo
         protected override void OnResume()
         {
             base.OnResume();
-            // Runs on every resume, so returning from the permission dialog or another screen
-            // re-checks access. If permission is already granted it only calls InitializeGps,
-            // which does nothing once Gps is initialized.
-            RequestAccessToLocation();
+            // Runs on every resume, so returning from another screen re-checks access, until the
+            // user denies it: then only tapping a location screen asks again. If permission is
+            // already granted it only calls InitializeGps, which does nothing once Gps is initialized.
+            if (!LocationDenied)
+                RequestAccessToLocation();
         }
 
         protected override void OnPause()
@@ -258,13 +260,14 @@ namespace PelreTo
                     }
                     else
                     {
+                        LocationDenied = true;
                         Toast.MakeText(this, "You must enable Location access to use Where Am I or Follow Runner options", ToastLength.Short).Show();
                     }
                     break;
                 case REQUEST_EXTERNAL_STORAGE:
-                    // Both entries must be granted. A request that asks for a single permission
-                    // returns a length of 1, which this test treats as denied.
-                    if ((grantResults != null) && (grantResults.Length > 1) && (grantResults[0] == Permission.Granted) && (grantResults[1] == Permission.Granted))
+                    // RequestAccessToExternalStorage asks for a single permission, so one granted
+                    // entry is enough.
+                    if ((grantResults != null) && (grantResults.Length > 0) && (grantResults[0] == Permission.Granted))
                     {
                         // Permission granted! 
                         Globals.LoadStageTimes(false);
@@ -276,7 +279,7 @@ namespace PelreTo
                     break;
 
                 case TIMEZONE_REQUEST_CODE:
-                        // Needs two granted results, like the storage case.
+                        // Needs two granted results.
                         if ((grantResults != null) && (grantResults.Length > 1) && (grantResults[0] == Permission.Granted) && (grantResults[1] == Permission.Granted))
                     {
                         SetTimeZoneToUTC0800();
@@ -539,8 +542,8 @@ namespace PelreTo
 
         public void RequestAccessToExternalStorage () 
         {
-            // Asks for this permission through the runtime dialog. OnRequestPermissionsResult
-            // needs two granted entries for this code, but this request asks for only one.
+            // Asks for this permission through the runtime dialog; OnRequestPermissionsResult
+            // then loads the stage times when it is granted.
             if (ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ManageExternalStorage) != Android.Content.PM.Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, new string[] { Android.Manifest.Permission.ManageExternalStorage }, REQUEST_EXTERNAL_STORAGE);

@@ -174,12 +174,14 @@ public class FollowRunnerActivity : AppCompatActivity
 
 			case global::PelreTo.Resource.Id.menu_pause_demo:
 				// The timer callback runs on a thread-pool thread, so it may still be running
-				// briefly after the timer is disposed.
+				// briefly after the timer is disposed; with demoRun cleared it does not restart it.
+				demoRun = false;
 				PauseDemo();
 				System.Threading.Thread.Sleep(10);
 				break;
 
 			case global::PelreTo.Resource.Id.menu_resume_demo:
+				demoRun = true;
 				ResumeDemo();
 				System.Threading.Thread.Sleep(10);
 				break;
@@ -226,8 +228,8 @@ public class FollowRunnerActivity : AppCompatActivity
 	protected override void OnResume()
 	{
 		base.OnResume();
-		// Any exception while reading the last location or subscribing is caught so that resuming
-		// the screen cannot crash it; the handler may then stay unsubscribed.
+		// Any exception while reading the last location is caught so that resuming the screen
+		// cannot crash it; the handler is subscribed after it all the same.
 		try
 		{
 			Android.Locations.Location lastKnownLocation = Globals.Gps.GetLastKnownLocation;
@@ -242,14 +244,14 @@ public class FollowRunnerActivity : AppCompatActivity
 			{
 				GeoPoint gp = new GeoPoint(GeoPoint.CoordinateTypes.Decimal, 35.581961, -116.221113, 318.8);
 			}
-			// Subscribed on every resume and removed in OnPause, so the handler is attached at
-			// most once while the screen is in the foreground.
-			Globals.Gps.LocationChanged += Gps_LocationChanged;
 		}
 		catch (Exception ex)
 		{
 			var msg = ex.Message;
 		}
+		// Subscribed on every resume and removed in OnPause, so the handler is attached at
+		// most once while the screen is in the foreground.
+		Globals.Gps.LocationChanged += Gps_LocationChanged;
 	}
 
 	protected override void OnPause()
@@ -267,6 +269,8 @@ public class FollowRunnerActivity : AppCompatActivity
 
 	protected override void OnDestroy()
 	{
+		// The demo timer would otherwise keep feeding the route engine after the screen is gone.
+		StopDemo();
 		base.OnDestroy();
 	}
 
@@ -299,6 +303,7 @@ public class FollowRunnerActivity : AppCompatActivity
 
 
 	private Timer _Timer;
+	private readonly object _TimerLock = new object();
 	private int startDelayMs = 1000;
 	private int periodMs =  500;
 	private int demoUpdateRate = 2;
@@ -601,6 +606,7 @@ public class FollowRunnerActivity : AppCompatActivity
 	{
 		PauseDemo();
 		ProcessGpsUpdates = false;
+		demoRun = true;
 		_DemoStartTime = DateTime.Now;
 		_RouteEngineDemoPointIndex = 0;
 
@@ -611,32 +617,43 @@ public class FollowRunnerActivity : AppCompatActivity
 
 	private void PauseDemo()
 	{
-		if (this._Timer != null)
+		lock (_TimerLock)
 		{
-			this._Timer.Dispose();
-			this._Timer = null;
+			if (this._Timer != null)
+			{
+				this._Timer.Dispose();
+				this._Timer = null;
+			}
 		}
 	}
 
 	private void ResumeDemo()
 	{
 		// Only creates a timer when none exists, so repeated resumes do not start parallel
-		// replays.
-		if (this._Timer == null)
+		// replays, and only while the demo runs, so a tick that ends after Pause or Stop does
+		// not restart it.
+		lock (_TimerLock)
 		{
-			TimerCallback tcb = GetRouteEngineDemoPoint;
-			periodMs = 1000 / demoUpdateRate;
-			_Timer = new Timer(tcb, null, startDelayMs, periodMs);
+			if (this._Timer == null && demoRun)
+			{
+				TimerCallback tcb = GetRouteEngineDemoPoint;
+				periodMs = 1000 / demoUpdateRate;
+				_Timer = new Timer(tcb, null, startDelayMs, periodMs);
+			}
 		}
 
 	}
 
 	private void StopDemo()
 	{
-		if (this._Timer != null)
+		lock (_TimerLock)
 		{
-			this._Timer.Dispose();
-			this._Timer = null;
+			demoRun = false;
+			if (this._Timer != null)
+			{
+				this._Timer.Dispose();
+				this._Timer = null;
+			}
 		}
 		ProcessGpsUpdates = true;
 	}

@@ -58,6 +58,7 @@ namespace PelreTo.Activities
         private Timer firstUpdateTimer;
 
         private Timer _Timer;
+        private readonly object _TimerLock = new object();
 
         private double demoUpdateCount;
 
@@ -232,21 +233,28 @@ namespace PelreTo.Activities
                     var startGeoPoint = new GeoPoint(GeoPoint.CoordinateTypes.Decimal, 35.581961, -116.221113, 318.8);
                 }
 
-                // Paired with the removal in OnPause, so that each resume adds exactly one handler
-                // and no updates arrive while the screen is in the background.
-                Globals.Gps.LocationChanged += Gps_LocationChanged;
-
             }
             catch (Exception ex)
             {
                 var message = ex.Message;
             }
+
+            // Paired with the removal in OnPause, so that each resume adds exactly one handler
+            // and no updates arrive while the screen is in the background.
+            Globals.Gps.LocationChanged += Gps_LocationChanged;
         }
 
         protected override void OnPause()
         {
             base.OnPause();
             Globals.Gps.LocationChanged -= Gps_LocationChanged;
+        }
+
+        protected override void OnDestroy()
+        {
+            // The demo timer would otherwise keep feeding the route engine after the screen is gone.
+            StopDemo();
+            base.OnDestroy();
         }
 
         #endregion
@@ -552,6 +560,7 @@ namespace PelreTo.Activities
         {
             PauseDemo();
             ProcessGpsUpdates = false;
+            demoRun = true;
 
             _DemoStartTime = DateTime.Now;
 
@@ -566,35 +575,45 @@ namespace PelreTo.Activities
 
         private void PauseDemo()
         {
-            if (_Timer != null)
+            lock (_TimerLock)
             {
-                _Timer.Dispose();
-                _Timer = null;
+                if (_Timer != null)
+                {
+                    _Timer.Dispose();
+                    _Timer = null;
+                }
             }
         }
 
         private void ResumeDemo()
         {
-            if (_Timer == null)
+            lock (_TimerLock)
             {
-                TimerCallback timerCallback = new TimerCallback(GetRouteEngineDemoPoint);
-                // 1000 / demoUpdateRate with demoUpdateRate 2 gives 500 ms; with integer division
-                // a rate above 1000 would make the period 0.
-                periodMs = 1000 / demoUpdateRate; //Two updates per second 
-                _Timer = new Timer(timerCallback, null, startDelayMs, periodMs);
+                if (_Timer == null && demoRun)
+                {
+                    TimerCallback timerCallback = new TimerCallback(GetRouteEngineDemoPoint);
+                    // 1000 / demoUpdateRate with demoUpdateRate 2 gives 500 ms; with integer division
+                    // a rate above 1000 would make the period 0.
+                    periodMs = 1000 / demoUpdateRate; //Two updates per second 
+                    _Timer = new Timer(timerCallback, null, startDelayMs, periodMs);
+                }
             }
         }
 
         /// <summary>
-        /// A timer callback that is already running can still finish after Dispose and call
-        /// ResumeDemo, which restarts the timer.
+        /// A timer callback that is already running can still finish after Dispose; it then finds
+        /// demoRun cleared and does not restart the timer.
         /// </summary>
         private void StopDemo()
         {
-            if (_Timer != null)
+            lock (_TimerLock)
             {
-                _Timer.Dispose();
-                _Timer = null;
+                demoRun = false;
+                if (_Timer != null)
+                {
+                    _Timer.Dispose();
+                    _Timer = null;
+                }
             }
 
             ProcessGpsUpdates = true;

@@ -139,26 +139,27 @@ namespace PelreTo.Classes
             {
                 string myFile = Path.Combine(ApplicationFolder, stageTimesFile);
 
-                // A missing file triggers a fresh primary and a fresh backup, and every stage gets
-                // now as both its start and finish time. Both files are written even when only the
-                // backup was being read.
+                // A missing file is written fresh, every stage getting now as both its start and
+                // finish time. Only the missing file is written, so the other keeps its times.
                 if (!File.Exists(myFile))
                 {
-                    CreateStageTimesDataFile();
-                    CreateStageTimesDataBackupFile();
+                    if (stageTimesFile == StageTimesDataBackupFile)
+                        CreateStageTimesDataBackupFile();
+                    else
+                        CreateStageTimesDataFile();
                 }
 
                 AllStageLengthsAndTimes.Clear();
                 CurrentStageProgressData split;
 
-                StreamReader streamReader = new StreamReader(myFile);
+                using StreamReader streamReader = new StreamReader(myFile);
 
                 // The loop always reads 20 lines, matching the fixed 20 that SaveStageTimes
-                // writes. A shorter file gives a null line, the Split call then throws, and the
-                // catch swallows it, leaving only the stages parsed so far.
+                // writes. A line that a shorter file lacks reads as a fresh stage, as
+                // CreateStageTimesDataFile writes it, so the list still holds all 20 stages.
                 for (int loop = 0; loop < 20; loop++)
                 {
-                    string str = streamReader.ReadLine();
+                    string str = streamReader.ReadLine() ?? DateTime.Now.ToFileTime() + "," + DateTime.Now.ToFileTime() + ",false";
                     // A line holding the literal text "null" skips that stage. Later stages then
                     // land at lower list positions than their line numbers.
                     if (str != "null")
@@ -229,7 +230,7 @@ namespace PelreTo.Classes
             string paused;
 
             // Writes all stage lengths and times to file, one line-per-stage.
-            StreamWriter streamWriter = new StreamWriter(Path.Combine(ApplicationFolder, stageTimesfile));
+            using StreamWriter streamWriter = new StreamWriter(Path.Combine(ApplicationFolder, stageTimesfile));
 
             for (int loop = 0; loop < 20; loop++)
             {
@@ -598,7 +599,8 @@ namespace PelreTo.Classes
         public static CurrentStageProgressData UpdateRouteEngineLocation(string teamId, double latitude, double longitude, double? heading, DateTime localTime)
         {
             CurrentStageProgressData retval = new CurrentStageProgressData();
-            // This starts off-route, so any exception before snapping returns an off-route result.
+            // This starts off-route, and any exception sets it again, so a failed update never
+            // returns a partly filled result as on-route.
             retval.IsOffRoute = true;
 
             try
@@ -690,6 +692,7 @@ namespace PelreTo.Classes
             catch (Exception e)
             {
 	            string errMessage = "Error updating route engine location: " + e.Message;
+                retval.IsOffRoute = true;
             }
 
             return retval;

@@ -28,12 +28,12 @@ namespace PelreTo.Classes
 
 		public bool Initialize()
 		{
-			bool retval = false;
+			// Later calls keep the first call's result: the listener exists only after a success.
+			bool retval = mLocationListener != null;
 
 			try
 			{
-				// This only runs once. Later calls return false and reset IsInitialized even after
-				// an earlier success.
+				// This only runs once.
 				if (mLocationManager == null)
 				{
 					mLocationManager = (LocationManager)Android.App.Application.Context.GetSystemService("location");
