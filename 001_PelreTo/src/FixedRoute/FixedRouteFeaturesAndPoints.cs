@@ -186,11 +186,14 @@ namespace FixedRoute
 
   internal void Add_Segment(FixedRoutePoint endPoint,FixedRouteSegment segment)
   {
+   if (!Initialized)
+    InitializeLists(1000,200);
+
    int nLastPoint = ShapePoints.Count - 1;
 
-   // With no points yet, or only one, the end point is stored as the route's first shape point and
-   // no segment is made. The following call then creates the first segment.
-   if (nLastPoint > 0)
+   // With no points yet, the end point is stored as the route's first shape point and no segment
+   // is made. The following call then creates the first segment.
+   if (nLastPoint >= 0)
    {
     FixedRoutePoint rrPrevEndPoint = ShapePoints[nLastPoint];
     double dDistance = rrPrevEndPoint.DistanceToInMeters(endPoint.Latitude,endPoint.Longitude);
@@ -308,8 +311,8 @@ namespace FixedRoute
    List<NearbySegmentResult> multipleSegments = Get_NearbySegments(currentPoint.Latitude,currentPoint.Longitude,bearing,45,30,nFirstSegment);
    NearbySegmentResult nrSeg = new NearbySegmentResult();
    FixedRoutePoint currShapePoint = new FixedRoutePoint();
-   FixedRoutePoint prevShapePoint = Get_NearestPointOnSegment(previousPoint.Latitude,previousPoint.Longitude,firstSegmentIndex);
-   double adjDistance = Get_DistanceToSegmentEndPointInMeters(prevShapePoint.Latitude,prevShapePoint.Longitude,firstSegmentIndex);
+   FixedRoutePoint prevShapePoint = Get_NearestPointOnSegment(previousPoint.Latitude,previousPoint.Longitude,nFirstSegment);
+   double adjDistance = Get_DistanceToSegmentEndPointInMeters(prevShapePoint.Latitude,prevShapePoint.Longitude,nFirstSegment);
 
    // determines 'DistanceTravelled', which is distance between the two points along the route where the routes are on the nearby
    //  segment. Also inserts this value into the nearby segment's properties.
@@ -317,19 +320,19 @@ namespace FixedRoute
    //  last were to where we are now.
    multipleSegments.Sort(new NearbySegment_SortBySegmentIndex());
    // DistanceTravelled is measured along the route from the previous fix's projection on
-   // firstSegmentIndex to the current fix's projection on each candidate segment. This measure
-   // only makes sense for candidates at or after firstSegmentIndex.
+   // nFirstSegment to the current fix's projection on each candidate segment. This measure
+   // only makes sense for candidates at or after nFirstSegment.
    for (int j = 0; j <= (multipleSegments.Count - 1); j++)
    {
     nrSeg = multipleSegments[j];
     nSegment = nrSeg.SegmentIndex;
     currShapePoint = Get_NearestPointOnSegment(currentPoint.Latitude,currentPoint.Longitude,nSegment);
 
-    if (nSegment == firstSegmentIndex)
+    if (nSegment == nFirstSegment)
     {
      dPreviousDistance = currShapePoint.DistanceToInMeters(prevShapePoint);
     }
-    else if (nSegment == (firstSegmentIndex + 1))
+    else if (nSegment == (nFirstSegment + 1))
     {
      dPreviousDistance = adjDistance;
      dPreviousDistance += currShapePoint.DistanceToInMeters(Get_SegmentStartPoint(nSegment));
@@ -338,7 +341,7 @@ namespace FixedRoute
     {
      dPreviousDistance = adjDistance;
      dPreviousDistance += currShapePoint.DistanceToInMeters(Get_SegmentStartPoint(nSegment));
-     for (int k = (firstSegmentIndex + 1); k <= (nSegment - 1); k++)
+     for (int k = (nFirstSegment + 1); k <= (nSegment - 1); k++)
      {
       dPreviousDistance += Get_Segment(k).LengthInMeters;
      }
@@ -351,11 +354,12 @@ namespace FixedRoute
    multipleSegments.Sort(new NearbySegment_SortBySegmentIndex());
    nMatchedSegment = -1;
    result = Get_IsOnRouteSegment_FromNearbySegmentResult(multipleSegments);
-   // IsResultGood is false for the strict result and for the unbounded fallbacks, and true for the
-   // bounded fallbacks.
-   result.IsResultGood = false;
-   // nMatchedSegment is still -1 here, so the fallback chain always runs. It replaces the strict
-   // result computed just above.
+   // IsResultGood is true for a strict match and for the bounded fallbacks, and false for the
+   // unbounded fallbacks.
+   result.IsResultGood = result.IsIndexValid;
+   if (result.IsIndexValid)
+    nMatchedSegment = result.SegmentIndex;
+   // The fallback chain runs only when the strict test found no segment.
    if (nMatchedSegment < 0)
    {
     // Fallback order: 30 degrees while between the end points, 45 degrees while between, 30
@@ -855,7 +859,7 @@ namespace FixedRoute
    if (firstSegmentIndex < 0)
     firstSegmentIndex = 0;
    if (lastSegmentIndex >= nLastIndex)
-    lastSegmentIndex = nLastIndex - 1;
+    lastSegmentIndex = nLastIndex;
    // lastSegmentIndex is exclusive here, and the result is in miles.
    for (int i = firstSegmentIndex;i < lastSegmentIndex;i++)
    {
@@ -993,7 +997,7 @@ namespace FixedRoute
    double dVarianceAbs = Math.Abs(dVariance);
    double dVarianceSign = Math.Sign(dVariance);
    double dVariance2 = 90 - dVarianceAbs;
-   double dAngle = NormalizeTo360degrees(dBearing + dVarianceSign * dVariance2);
+   double dAngle = NormalizeTo360degrees(dBearing - dVarianceSign * dVariance2);
    return dAngle;
   }
 
@@ -1104,17 +1108,13 @@ namespace FixedRoute
   internal double Get_DistanceFromNearestPointOnLineToStartpointInMeters(double lat,double lon,int segmentIndex)
   {
    FixedRoutePoint nRrFrp = Get_NearestPointOnLine(lat,lon,segmentIndex);
-   // Returns the straight-line distance from the fix itself, not from the projected point computed
-   // above.
-   return Get_SegmentStartPoint(segmentIndex).DistanceToInMeters(lat,lon);
+   return Get_SegmentStartPoint(segmentIndex).DistanceToInMeters(nRrFrp);
   }
 
   internal double Get_DistanceFromNearestPointOnLineToEndpointInMeters(double lat,double lon,int segmentIndex)
   {
    FixedRoutePoint nRrFrp = Get_NearestPointOnLine(lat,lon,segmentIndex);
-   // Returns the straight-line distance from the fix itself, not from the projected point computed
-   // above.
-   return Get_SegmentEndPoint(segmentIndex).DistanceToInMeters(lat,lon);
+   return Get_SegmentEndPoint(segmentIndex).DistanceToInMeters(nRrFrp);
   }
 
   internal double Get_DistanceToSegmentStartPointInMeters(double latitude,double longitude,int segmentIndex)
@@ -1130,9 +1130,9 @@ namespace FixedRoute
   internal double Get_SumOfSegmentLengthsInMeters(int fromSegment,int toSegment)
   {
    double returnValue = 0;
-   // Both ends are inclusive, but equal indexes return 0, not that one segment's length. Passing
-   // from greater than to returns 0.
-   if (fromSegment != toSegment)
+   // Both ends are inclusive, so equal indexes return that one segment's length. Passing from
+   // greater than to returns 0.
+   if (fromSegment <= toSegment)
    {
     for (int i = fromSegment;i <= toSegment;i++)
     {
@@ -1352,9 +1352,10 @@ namespace FixedRoute
    bool bResult = true;
    try
    {
-    // Nothing is written unless all three lists are non-empty, yet true is still returned in that
-    // case. The stream is closed only when something is written.
-    if ((Segments.Count > 0) & (ShapePoints.Count > 0) & (Turns.Count > 0))
+    // Nothing is written unless there are segments and shape points, yet true is still returned in
+    // that case. A route without turns is written with an empty turn section. The stream is closed
+    // only when something is written.
+    if ((Segments.Count > 0) & (ShapePoints.Count > 0))
     {
 
      // Order in the file: turns, then segments, then shape points, each after its own delimiter

@@ -277,7 +277,7 @@ namespace FixedRoute
 				if (doSnapToRoute)
 				{
 					latitude = pointOnLine.NmeaLatitude;
-					longitude = pointOnLine.DecimalLongitude;
+					longitude = pointOnLine.NmeaLongitude;
 				}
 				else
 				{
@@ -367,8 +367,8 @@ namespace FixedRoute
 		}  //end of DebugOutput for NewTurnInformation
 
 		/// <summary>
-		/// Distance is returned in miles (meters times METER_TO_MILE); seconds are computed against
-		/// the segment index of the given turn.
+		/// Distance is returned in miles (meters times METER_TO_MILE); distance and seconds are both
+		/// computed from the given segment to the next turn.
 		/// </summary>
 		public void FixedRoute_GetDistanceAndTimeToNextNavPoint(GeoPoint point, int turnIndex, int segmentIndex, ref double distance, ref double seconds)
 		{
@@ -379,7 +379,7 @@ namespace FixedRoute
 			distance = frd.Get_DistanceToTurnInMeters(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
 			// Example: 1609.344 m becomes 1.0 mile.
 			distance = (double)distance * METER_TO_MILE;
-			seconds = frd.Get_SecondsToTurn(point.DecimalLatitude, point.DecimalLongitude, turnpointIndexOfNextManeuver);
+			seconds = frd.Get_SecondsToTurn(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
 
 		}
 

@@ -19,7 +19,7 @@ namespace FixedRoute
 		/// <summary>
 		/// This is the value compared in FixedRoute_GetUpdateVehicleMovement.
 		/// </summary>
-		double m_DistanceMovementThresholdMeters = 0.001039090909090909;
+		double m_DistanceMovementThresholdMeters = m_DistanceMovementThreshold * MILE_TO_METER;
 
 		private double FixedRoute_MinDistanceErrorMeters = 7;
 		private double FixedRoute_MinAngleVariance = 15;
@@ -76,8 +76,9 @@ namespace FixedRoute
 		{
 			UpdateLocationResult updateLocationResult = new UpdateLocationResult();
 
-			updateLocationResult.IsOffRoute = false;
-			updateLocationResult.GotOnRoute = true;
+			// Without movement the result keeps the router's state from the previous fix.
+			updateLocationResult.IsOffRoute = !FixedRoute_GotOnRoute;
+			updateLocationResult.GotOnRoute = FixedRoute_GotOnRoute;
 			updateLocationResult.IsFirstUpdate = false;
 
 
@@ -293,6 +294,8 @@ namespace FixedRoute
 					}  // end of when got on route
 
 				} // end of if (vehicleMovement.IsMoved)
+				else
+					closestSegmentIndex = FixedRoute_previousSegmentIndex;
 
 				updateLocationResult.SegmentIndex = closestSegmentIndex;
 
