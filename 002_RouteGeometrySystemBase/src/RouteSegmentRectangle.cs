@@ -68,6 +68,14 @@ namespace RouteGeometry.SystemBase
                 this.MinY = Math.Min(minAy, minBy);
                 this.MaxY = Math.Max(maxAy, maxBy);
             }
+            else
+            {
+                // A segment whose two points coincide is a point, so its box is the square around it.
+                this.MinX = routeSegment.A.X - halfRectangleWidth;
+                this.MaxX = routeSegment.A.X + halfRectangleWidth;
+                this.MinY = routeSegment.A.Y - halfRectangleWidth;
+                this.MaxY = routeSegment.A.Y + halfRectangleWidth;
+            }
         }
 
         /// <summary>
@@ -109,7 +117,8 @@ namespace RouteGeometry.SystemBase
             for (int i = 0; i < routeSegments.Count; i++)
             {
                 var seg = routeSegments[i];
-                var corr = new RouteSegmentRectangle(i, lateralHalfWidthMeters, seg, routeProjection);
+                // The rectangle takes its full width, which is twice the lateral half width.
+                var corr = new RouteSegmentRectangle(i, 2 * lateralHalfWidthMeters, seg, routeProjection);
 
                 all.Add(corr);
             }

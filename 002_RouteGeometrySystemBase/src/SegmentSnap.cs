@@ -90,11 +90,13 @@ namespace RouteGeometry.SystemBase
                 }
             }
         }
-        public IEnumerable<RouteSegment> Query(double x)
+        public IEnumerable<RouteSegment> Query(double x, double radius = 0)
         {
-            // Floor keeps negative X in the right band: -30 maps to band -1, not 0.
-            int band = (int)Math.Floor(x / _bandWidthMeters);
-            return _bands.TryGetValue(band, out var list) ? list : Enumerable.Empty<RouteSegment>();
+            // Floor keeps negative X in the right band: -30 maps to band -1, not 0. Every band
+            // within the radius of x is listed, so a segment just across a band edge is found too.
+            int bandMin = (int)Math.Floor((x - radius) / _bandWidthMeters);
+            int bandMax = (int)Math.Floor((x + radius) / _bandWidthMeters);
+            return Enumerable.Range(bandMin, bandMax - bandMin + 1).SelectMany(band => _bands.TryGetValue(band, out var list) ? list : Enumerable.Empty<RouteSegment>());
         }
     }
 
@@ -121,7 +123,7 @@ namespace RouteGeometry.SystemBase
                      }
 
                     // bands for speed 
-                    foreach (var i in index.Query(p.X))
+                    foreach (var i in index.Query(p.X, threshold))
                         seen.Add(i);
                     double bestDist = double.MaxValue;
                     RouteSegment bestSeg = null;

@@ -76,8 +76,9 @@ namespace RouteGeometry.SystemBase.Tests
 
         [Theory]
         [InlineData(10, 1)]
-        [InlineData(30, -1)]
-        public void SnapToRouteSegmentRectangleTakesPointsWithin17MetresOfTheRoute(double metresEast, int segmentIndex)
+        [InlineData(30, 1)]
+        [InlineData(40, -1)]
+        public void SnapToRouteSegmentRectangleTakesPointsWithin34MetresOfTheRoute(double metresEast, int segmentIndex)
         {
             RouteEngine engine = TestRoute.LoadedEngine();
             // Halfway along the second northbound leg; a degree of longitude is about 90.5 km here.

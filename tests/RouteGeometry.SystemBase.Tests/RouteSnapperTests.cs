@@ -42,5 +42,18 @@ namespace RouteGeometry.SystemBase.Tests
 
             Assert.Equal((segmentIndex, 0.0, misses), (result.SegmentIndex, result.RouteMeters, state.ConsecutiveMisses));
         }
+
+        [Fact]
+        public void TrySnapFindsTheSegmentAcrossABandEdge()
+        {
+            RouteEngine engine = TestRoute.LoadedEngine();
+            // The northbound legs lie at X 503 m, in the band from 500 m; 5 m west of them is in
+            // the band below, which holds no northbound leg.
+            RoutePoint point = engine.GetRoutePoint(35.589461, TestRoute.Lon0 - 5.0 / 90_500);
+
+            SnapResult result = Snap(engine, point, RouteDirectionMode.AllowBoth);
+
+            Assert.Equal(1, result.SegmentIndex);
+        }
     }
 }
