@@ -37,5 +37,19 @@ namespace PelreTo.Tests
             Assert.Equal("0:09:00", Phone.Field(screen, "tv_stageTimeSinceStart"));
             Assert.Equal("9:00", Phone.Field(screen, "tv_stageAveragePace"));
         }
+
+        [Fact]
+        public void TimeToFinishIsTheMilesLeftAtTheCurrentPace()
+        {
+            Device phone = Phone.Start();
+            phone.Run("tap FollowRunner");
+
+            // 3.11 miles left at the first fix's 9:00 pace is just under 28 minutes.
+            string screen = phone.Run("gps " + Phone.Stage10);
+
+            Assert.Equal("9:00", Phone.Field(screen, "tv_stageCurrentPace"));
+            double minutes = 9 * double.Parse(Phone.Field(screen, "tv_stageDistanceToFinish"));
+            Assert.InRange(TimeSpan.Parse(Phone.Field(screen, "tv_stageTimeToFinish")).TotalMinutes, minutes - 0.1, minutes + 0.1);
+        }
     }
 }

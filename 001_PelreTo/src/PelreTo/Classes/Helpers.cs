@@ -104,23 +104,23 @@ namespace PelreTo.Classes
 
 		public static string GetTimeNow()
 		{
-			// "hh" is a 12-hour clock with no AM/PM marker, so 13:05 and 01:05 print the same.
-			return DateTime.Now.ToString("hh:mm:ss");
+			// "HH" is the 24-hour clock, so 13:05 and 01:05 stay apart.
+			return DateTime.Now.ToString("HH:mm:ss");
 		}
 
 		public static string GetDateTimeNow()
 		{
-			return DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+			return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		}
 
 		/// <summary>
-		/// Only the Hours component is shown. Days are dropped, so 25 hours prints as 1:00:00.
+		/// The hours are the total hours, so 25 hours prints as 25:00:00.
 		/// </summary>
 		public static string TimeSpanShort(TimeSpan timeSpan)
 		{
 			string retval = string.Empty;
 
-			string hours = timeSpan.Hours.ToString("#0");
+			string hours = ((int)timeSpan.TotalHours).ToString("#0");
 			string minutes = timeSpan.Minutes.ToString("00");
 			string seconds = timeSpan.Seconds.ToString("00");
 			retval = hours + ":" + minutes + ":" + seconds;
@@ -129,8 +129,8 @@ namespace PelreTo.Classes
 		}
 
 		/// <summary>
-		/// The pace is in decimal minutes. Example: 8.5 gives 8:30, but 8.05 gives 8:3 because the
-		/// seconds are not zero-padded. A fraction of .9999 rounds to 60 seconds.
+		/// The pace is in decimal minutes. Example: 8.5 gives 8:30 and 8.05 gives 8:03. A fraction
+		/// of .9999 carries to the next minute.
 		/// </summary>
 		public static string MinutesAndSecondsPerMile(double pace)
 		{
@@ -140,8 +140,13 @@ namespace PelreTo.Classes
 			double floatPortion = pace - integerPortion;
 
 			floatPortion = Math.Round((floatPortion * 60), 0);
+			if (floatPortion == 60)
+			{
+				integerPortion += 1;
+				floatPortion = 0;
+			}
 
-			retval = integerPortion.ToString() + ":" + floatPortion.ToString();
+			retval = integerPortion.ToString() + ":" + floatPortion.ToString("00");
 
 			return retval;
 		}
@@ -198,12 +203,12 @@ namespace PelreTo.Classes
 
 		public static void Beep(int duration, int volume)
 		{
-			// The generator is released right after the tone starts. The short sleep gives the
-			// tone time to begin.
+			// The generator is released only after the tone has played for its duration, since
+			// releasing it stops the tone.
 			ToneGenerator tone = new ToneGenerator(Android.Media.Stream.System, volume);
 			tone.StartTone(Tone.PropBeep, duration);
+			Thread.Sleep(duration);
 			tone.Release();
-			Thread.Sleep(20);
 		}
 
 		private static System.Drawing.Rectangle GetEditTextRectangle(EditText et)

@@ -85,8 +85,13 @@ namespace PelreTo.Containers
                     return "99:99";
 
                 double min = Math.Truncate(pace);
-                // The seconds can round up to 60. For example, a pace of 6.999 gives "6:60".
                 double sec = Math.Round((pace - min) * 60, 0);
+                // Seconds that round up to 60 carry to the next minute: 6.999 gives "7:00".
+                if (sec == 60)
+                {
+                    min += 1;
+                    sec = 0;
+                }
 
                 return min.ToString("##0") + ":" + sec.ToString("00");
             }
@@ -110,9 +115,18 @@ namespace PelreTo.Containers
             {
                 double pace = AveragePaceMinutesPerMile;
 
-                // Has no guard for a zero or infinite pace, unlike the current-pace string.
+                // As for the current pace, "99:99" stands for "no pace yet", which includes no
+                // distance run yet (an infinite or undefined pace).
+                if (pace <= 0 || double.IsInfinity(pace) || double.IsNaN(pace))
+                    return "99:99";
+
                 double min = Math.Truncate(pace);
                 double sec = Math.Round((pace - min) * 60, 0);
+                if (sec == 60)
+                {
+                    min += 1;
+                    sec = 0;
+                }
 
                 return min.ToString("##0") + ":" + sec.ToString("00");
             }
@@ -133,14 +147,15 @@ namespace PelreTo.Containers
             get
             {
                 // Splits a minute total into hours, minutes and seconds. For example, 95.5 minutes
-                // becomes 1 h, 35 min, 30 s. Convert.ToInt32 rounds, so 35.6 minutes becomes 36.
+                // becomes 1 h, 35 min, 30 s. The whole minutes are truncated, as the seconds hold
+                // the fraction.
                 double totalTime = DistanceToFinish * this.AveragePaceMinutesPerMile;
                 double hr = Math.Truncate(totalTime / 60);
                 totalTime = totalTime - hr * 60;
                 double seconds = totalTime - Math.Truncate(totalTime);
                 seconds = seconds * 60;
 
-                return new TimeSpan(Convert.ToInt32(hr), Convert.ToInt32(totalTime), Convert.ToInt32(seconds));
+                return new TimeSpan(Convert.ToInt32(hr), Convert.ToInt32(Math.Truncate(totalTime)), Convert.ToInt32(seconds));
             }
         }
 
@@ -160,7 +175,7 @@ namespace PelreTo.Containers
                     double seconds = totalTime - Math.Truncate(totalTime);
                     seconds = seconds * 60;
 
-                    Result = new TimeSpan(Convert.ToInt32(hr), Convert.ToInt32(totalTime), Convert.ToInt32(seconds));
+                    Result = new TimeSpan(Convert.ToInt32(hr), Convert.ToInt32(Math.Truncate(totalTime)), Convert.ToInt32(seconds));
 
                 }
                 catch (Exception exc)
@@ -173,8 +188,8 @@ namespace PelreTo.Containers
         }
 
         /// <summary>
-        /// Stage, Number, CurrentLocation, IsOffRoute and the pace are not copied. FinishTime is
-        /// set after CurrentTime, so the copy's CurrentTime ends up equal to the FinishTime.
+        /// Stage, Number, CurrentLocation, IsOffRoute and the pace are not copied. The finish time
+        /// is copied through its field, so the copy keeps its own CurrentTime.
         /// </summary>
         public CurrentStageProgressData Clone()
         {
@@ -185,7 +200,7 @@ namespace PelreTo.Containers
                 Length = this.Length,
                 StartTime = this.StartTime,
                 CurrentTime = this.CurrentTime,
-                FinishTime = this.FinishTime,
+                _FinishTime = this._FinishTime,
                 DistanceToFinish = this.DistanceToFinish,
                 Paused = this.Paused,
                 SegmentIndex = this.SegmentIndex
