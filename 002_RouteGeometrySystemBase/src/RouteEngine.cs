@@ -69,8 +69,8 @@ namespace RouteGeometry.SystemBase
 
             (RoutePoints,RouteSegments) = RouteBuilder.BuildRouteFromLatLon(polyline);
 
-            // The value passed here is used as the full rectangle width, so each side reaches 17 m
-            // from the segment.
+            // The value passed here is the lateral half width, so each side reaches 34 m from the
+            // segment.
             BuildRouteSegmentRectangles(34);
             // The band index is rebuilt from the new segments; the cache is cleared because its
             // indexes point into the old list.

@@ -51,5 +51,15 @@ namespace PelreTo.Tests
             double minutes = 9 * double.Parse(Phone.Field(screen, "tv_stageDistanceToFinish"));
             Assert.InRange(TimeSpan.Parse(Phone.Field(screen, "tv_stageTimeToFinish")).TotalMinutes, minutes - 0.1, minutes + 0.1);
         }
+
+        [Fact]
+        public void AnUpdateThatFailsPartWayIsOffRoute()
+        {
+            Phone.Start();
+            string[] fix = Phone.Stage10.Split(' ');
+
+            // A team with no previous progress fails after the fix has snapped to the route.
+            Assert.True(Globals.UpdateRouteEngineLocation("no such team", double.Parse(fix[0]), double.Parse(fix[1]), null, DateTime.Now).IsOffRoute);
+        }
     }
 }
