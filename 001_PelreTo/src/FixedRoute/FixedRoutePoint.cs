@@ -60,8 +60,8 @@ namespace FixedRoute
                 stringarray = shapePointFromToString.Split(FixedRoutePoint.TOSTRING_DELIM);
                 if (stringarray.Length > 1)
                 {
-                    this.Latitude = Convert.ToDouble(stringarray[0]);
-                    this.Longitude = Convert.ToDouble(stringarray[1]);
+                    this.Latitude = Convert.ToDouble(stringarray[0], System.Globalization.CultureInfo.InvariantCulture);
+                    this.Longitude = Convert.ToDouble(stringarray[1], System.Globalization.CultureInfo.InvariantCulture);
                     CosineConstant = System.Math.Cos(DEGREES_TO_RADIANS * this.Latitude); //To measure distance in 'pseudo' miles
                 }
             }
@@ -129,7 +129,7 @@ namespace FixedRoute
         }
         public override string ToString()
         {
-            return Latitude.ToString("####.#####0") + TOSTRING_DELIM + Longitude.ToString("####.#####0");
+            return Latitude.ToString("####.#####0", System.Globalization.CultureInfo.InvariantCulture) + TOSTRING_DELIM + Longitude.ToString("####.#####0", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static FixedRoutePoint Get_ShapePointFromToString(string toString)
@@ -141,8 +141,8 @@ namespace FixedRoute
                 stringarray = toString.Split(FixedRoutePoint.TOSTRING_DELIM);
                 if (stringarray.Length > 1)
                 {
-                    aPoint.Latitude = Convert.ToDouble(stringarray[0]);
-                    aPoint.Longitude = Convert.ToDouble(stringarray[1]);
+                    aPoint.Latitude = Convert.ToDouble(stringarray[0], System.Globalization.CultureInfo.InvariantCulture);
+                    aPoint.Longitude = Convert.ToDouble(stringarray[1], System.Globalization.CultureInfo.InvariantCulture);
                     aPoint.CosineConstant = System.Math.Cos(DEGREES_TO_RADIANS * aPoint.Latitude); //To measure distance in 'pseudo' miles
                 }
             }
@@ -299,9 +299,10 @@ namespace FixedRoute
             lat2 = System.Math.Asin(cosBrng * cosLat * sinDist + sinLat * cosDist);
             y = System.Math.Atan2(sinBrng * sinDist * cosLat, cosDist - sinLat * System.Math.Sin(lat2));
 
-            // Wraps the new longitude toward the -π to π range. Example: 3.2 rad becomes (3.2 + π)
-            // % 2π - π, which is about -3.083 rad.
-            dlon = ((lonRad + y + System.Math.PI) % (2.0 * System.Math.PI)) - System.Math.PI;
+            // Wraps the new longitude into the -π to π range. 3π rather than π keeps the remainder's
+            // operand positive, so -3.2 rad wraps too. Example: 3.2 rad becomes (3.2 + 3π) % 2π - π,
+            // which is about -3.083 rad.
+            dlon = ((lonRad + y + 3.0 * System.Math.PI) % (2.0 * System.Math.PI)) - System.Math.PI;
 
             lat2 *= RADIANS_TO_DEGREES;
             dlon *= RADIANS_TO_DEGREES;

@@ -71,10 +71,10 @@ namespace FixedRoute
                 {
                     TurnListIndex = Convert.ToInt32(stringarray[0]);
                     DistanceToRoadBoundaryInMeters = Convert.ToInt32(stringarray[1]);
-                    SpeedMph = Convert.ToDouble(stringarray[2]);
-                    LengthInMeters = Convert.ToDouble(stringarray[3]);
-                    Seconds = Convert.ToDouble(stringarray[4]);
-                    Heading = Convert.ToDouble(stringarray[5]);
+                    SpeedMph = Convert.ToDouble(stringarray[2], System.Globalization.CultureInfo.InvariantCulture);
+                    LengthInMeters = Convert.ToDouble(stringarray[3], System.Globalization.CultureInfo.InvariantCulture);
+                    Seconds = Convert.ToDouble(stringarray[4], System.Globalization.CultureInfo.InvariantCulture);
+                    Heading = Convert.ToDouble(stringarray[5], System.Globalization.CultureInfo.InvariantCulture);
                     // The case-insensitive match accepts the "True" written by bool.ToString. Any
                     // other text reads as false.
                     if (stringarray[6].ToUpper() == "TRUE")
@@ -118,13 +118,13 @@ namespace FixedRoute
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
             stringBuilder.Append(this.DistanceToRoadBoundaryInMeters.ToString()); //for tweening 
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
-            stringBuilder.Append(this.SpeedMph.ToString("##0.0"));
+            stringBuilder.Append(this.SpeedMph.ToString("##0.0", System.Globalization.CultureInfo.InvariantCulture));
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
-            stringBuilder.Append(this.LengthInMeters.ToString("#####0.0"));
+            stringBuilder.Append(this.LengthInMeters.ToString("#####0.0", System.Globalization.CultureInfo.InvariantCulture));
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
-            stringBuilder.Append(this.Seconds.ToString("#####0.0"));
+            stringBuilder.Append(this.Seconds.ToString("#####0.0", System.Globalization.CultureInfo.InvariantCulture));
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
-            stringBuilder.Append(this.Heading.ToString("###0.0"));
+            stringBuilder.Append(this.Heading.ToString("###0.0", System.Globalization.CultureInfo.InvariantCulture));
             stringBuilder.Append(FixedRouteSegment.TOSTRING_DELIM);
             stringBuilder.Append(this.IsTurnPoint.ToString());
 
@@ -142,10 +142,10 @@ namespace FixedRoute
                 {
                     aSegment.TurnListIndex = Convert.ToInt32(stringarray[0]);
                     aSegment.DistanceToRoadBoundaryInMeters = Convert.ToInt32(stringarray[1]);
-                    aSegment.SpeedMph = Convert.ToDouble(stringarray[2]);
-                    aSegment.LengthInMeters = Convert.ToDouble(stringarray[3]);
-                    aSegment.Seconds = Convert.ToDouble(stringarray[4]);
-                    aSegment.Heading = Convert.ToDouble(stringarray[5]);
+                    aSegment.SpeedMph = Convert.ToDouble(stringarray[2], System.Globalization.CultureInfo.InvariantCulture);
+                    aSegment.LengthInMeters = Convert.ToDouble(stringarray[3], System.Globalization.CultureInfo.InvariantCulture);
+                    aSegment.Seconds = Convert.ToDouble(stringarray[4], System.Globalization.CultureInfo.InvariantCulture);
+                    aSegment.Heading = Convert.ToDouble(stringarray[5], System.Globalization.CultureInfo.InvariantCulture);
                     if (stringarray[6].ToUpper() == "TRUE")
                     {
                         aSegment.IsTurnPoint = true;
@@ -163,7 +163,7 @@ namespace FixedRoute
         public int TurnListIndex
         {
             get => Convert.ToInt32(m_TurnListIndex);
-            set => m_TurnListIndex = Convert.ToUInt16(Math.Abs(value) & 0x00FF); //ushort max = 65535
+            set => m_TurnListIndex = Convert.ToUInt16(Math.Abs(value) & 0xFFFF); //ushort max = 65535
         }
 
         public double Heading
@@ -183,7 +183,7 @@ namespace FixedRoute
         public int DistanceToRoadBoundaryInMeters
         {
             get => Convert.ToInt32(m_DistanceToRoadBoundary);
-            set => m_DistanceToRoadBoundary = Convert.ToByte(Math.Abs(value) & 0x000F); //byte max = 255
+            set => m_DistanceToRoadBoundary = Convert.ToByte(Math.Abs(value) & 0x00FF); //byte max = 255
         }
         public double LengthInMeters
         {
@@ -202,10 +202,10 @@ namespace FixedRoute
             get => Convert.ToDouble(m_Seconds);
             set
             {
-                if (value < Convert.ToDouble(byte.MaxValue))
+                if (value < Convert.ToDouble(ushort.MaxValue))
                     m_Seconds = Convert.ToUInt16(value);
                 else
-                    m_Seconds = byte.MaxValue;
+                    m_Seconds = ushort.MaxValue;
             }
         }
         public double SpeedMph

@@ -54,9 +54,8 @@ namespace FixedRoute
       this.Heading = heading;
     }
     /// <summary>
-    /// Parses the output of ToString, which is decimal latitude, longitude and an optional heading.
-    /// Any parse failure is swallowed, so a bad string yields a point whose fields are only partly
-    /// set, still with the defaults.
+    /// Parses the output of ToString, which is decimal latitude, longitude and an optional heading,
+    /// written in the invariant culture. A parse failure is passed on to the caller.
     /// </summary>
     public GeoPoint(string fromToString)
     {
@@ -67,12 +66,12 @@ namespace FixedRoute
           string[] strArray = fromToString.Split(FixedRoute.GeoPoint.TOSTRING_FS);
           if (strArray.Length > 1)
           {
-            this.DecimalLatitude = System.Convert.ToDouble(strArray[0]);
-            this.DecimalLongitude = System.Convert.ToDouble(strArray[1]);
+            this.DecimalLatitude = System.Convert.ToDouble(strArray[0], System.Globalization.CultureInfo.InvariantCulture);
+            this.DecimalLongitude = System.Convert.ToDouble(strArray[1], System.Globalization.CultureInfo.InvariantCulture);
           }
           if (strArray.Length > 2)
           {
-            this.Heading = System.Convert.ToDouble(strArray[2]);
+            this.Heading = System.Convert.ToDouble(strArray[2], System.Globalization.CultureInfo.InvariantCulture);
           }
           else
           {
@@ -83,13 +82,14 @@ namespace FixedRoute
       }
       catch (Exception)
       {
+        throw;
       }
     }
 
     /// <summary>
     /// Works like the string constructor but lets the caller say which form the first two fields
-    /// are in. Binary fields go through Convert.ToInt32, which throws on a fraction and falls into
-    /// the empty catch.
+    /// are in. Binary fields go through Convert.ToInt32, which throws on a fraction; the exception is
+    /// passed on to the caller.
     /// </summary>
     public GeoPoint(CoordinateTypes coordinateType, string fromToString)
     {
@@ -107,19 +107,19 @@ namespace FixedRoute
                 this.BinaryLongitude = System.Convert.ToInt32(strArray[1]);
                 break;
               case CoordinateTypes.Decimal:
-                this.DecimalLatitude = System.Convert.ToDouble(strArray[0]);
-                this.DecimalLongitude = System.Convert.ToDouble(strArray[1]);
+                this.DecimalLatitude = System.Convert.ToDouble(strArray[0], System.Globalization.CultureInfo.InvariantCulture);
+                this.DecimalLongitude = System.Convert.ToDouble(strArray[1], System.Globalization.CultureInfo.InvariantCulture);
                 break;
               case CoordinateTypes.NMEA:
-                this.NmeaLatitude = System.Convert.ToDouble(strArray[0]);
-                this.NmeaLongitude = System.Convert.ToDouble(strArray[1]);
+                this.NmeaLatitude = System.Convert.ToDouble(strArray[0], System.Globalization.CultureInfo.InvariantCulture);
+                this.NmeaLongitude = System.Convert.ToDouble(strArray[1], System.Globalization.CultureInfo.InvariantCulture);
                 break;
 
             }
           }
           if (strArray.Length > 2)
           {
-            this.Heading = System.Convert.ToDouble(strArray[2]);
+            this.Heading = System.Convert.ToDouble(strArray[2], System.Globalization.CultureInfo.InvariantCulture);
           }
           else
           {
@@ -129,6 +129,7 @@ namespace FixedRoute
       }
       catch (Exception)
       {
+        throw;
       }
     }
     public GeoPoint()
@@ -213,11 +214,12 @@ namespace FixedRoute
 
     /// <summary>
     /// Writes decimal degrees to 4 places, about 11 m of latitude, so a round trip through
-    /// GeoPoint(string) loses precision. It uses the current culture.
+    /// GeoPoint(string) loses precision. It uses the invariant culture, so a decimal comma cannot
+    /// collide with the field separator.
     /// </summary>
     public override string ToString()
     {
-      return DecimalLatitude.ToString("###0.0000")+","+DecimalLongitude.ToString("###0.0000") + ","+m_Heading.ToString("###0.0");
+      return DecimalLatitude.ToString("###0.0000", System.Globalization.CultureInfo.InvariantCulture)+","+DecimalLongitude.ToString("###0.0000", System.Globalization.CultureInfo.InvariantCulture) + ","+m_Heading.ToString("###0.0", System.Globalization.CultureInfo.InvariantCulture);
     }
     public string ToShortString()
     {
@@ -572,7 +574,7 @@ namespace FixedRoute
       }
       else
       {
-        Lon = (rlon - Math.Asin(Math.Sin(Rads) * Math.Sin(angDistance) / Math.Cos(rlat)) + dpi) % (2 * dpi) - dpi;
+        Lon = (rlon - Math.Asin(Math.Sin(Rads) * Math.Sin(angDistance) / Math.Cos(rlat)) + 3 * dpi) % (2 * dpi) - dpi;
       }
       // This passes NMEA doubles to the (double, double) constructor, which treats them as NMEA.
       return new GeoPoint(
@@ -581,13 +583,13 @@ namespace FixedRoute
     }
 
     /// <summary>
-    /// nmeaLatitude is not passed by ref, so the projected latitude computed here is discarded. The
-    /// inputs are multiplied by DtoR directly, as if they were degrees.
+    /// Both NMEA values are passed by ref and replaced by the projected position. Distance is in
+    /// miles.
     /// </summary>
-    public static void ProjectLocation(double nmeaLatitude, ref double nmeaLongitude, double azimuth, double distance)
+    public static void ProjectLocation(ref double nmeaLatitude, ref double nmeaLongitude, double azimuth, double distance)
     {
-      double rlat = nmeaLatitude * DtoR;
-      double rlon = nmeaLongitude * DtoR;
+      double rlat = NmeaToDecimal(nmeaLatitude) * DtoR;
+      double rlon = NmeaToDecimal(nmeaLongitude) * DtoR;
       double lat_out = 0;
       double out_lon = 0;
       double corrected_azimuth = (360 - azimuth) * DtoR;
@@ -600,7 +602,7 @@ namespace FixedRoute
       }
       else
       {
-        out_lon = (rlon - System.Math.Asin(System.Math.Sin(corrected_azimuth) * System.Math.Sin(delta) / System.Math.Cos(rlat)) + dpi) % (2 * dpi) - dpi;
+        out_lon = (rlon - System.Math.Asin(System.Math.Sin(corrected_azimuth) * System.Math.Sin(delta) / System.Math.Cos(rlat)) + 3 * dpi) % (2 * dpi) - dpi;
       }
       nmeaLatitude = DecimalToNmea(lat_out / DtoR);
       nmeaLongitude = DecimalToNmea(out_lon / DtoR);      
@@ -811,16 +813,15 @@ namespace FixedRoute
 
     /// <summary>
     /// Gives the length of one degree of latitude in the requested unit. The value in meters is
-    /// turned into miles, then divided by the constant. Because that constant multiplies miles into
-    /// the unit, this gives the unit count per mile inverted, not the length in the unit.
+    /// turned into miles, then multiplied by the constant that turns miles into the unit.
     /// </summary>
     public static double LatitudeScale(double latitude, double longitude, UnitOfMeasure units)
     {
-      return LatitudeToMeters(latitude, longitude) * METER_TO_MILE / GetConversionConstant(units);
+      return LatitudeToMeters(latitude, longitude) * METER_TO_MILE * GetConversionConstant(units);
     }
     public static double LongitudeScale(double latitude, double longitude, UnitOfMeasure units)
     {
-      return LongitudeToMeters(latitude, longitude) * METER_TO_MILE / GetConversionConstant(units);
+      return LongitudeToMeters(latitude, longitude) * METER_TO_MILE * GetConversionConstant(units);
     }
 
     /// <summary>
@@ -879,7 +880,7 @@ namespace FixedRoute
     public const double METER_TO_KM = 0.001;
     public const double METER_TO_FEET = 3.28083989501312;
         
-    public const double FEET_TO_MILE = 5280;
+    public const double FEET_TO_MILE = 0.000189393939393939;
     public const double FEET_TO_KM = 0.0003048;
     public const double FEET_TO_METER = 0.3048;
 
@@ -927,9 +928,8 @@ namespace FixedRoute
 
       phi2 = Math.Asin(Math.Cos(brngR) * Math.Cos(phi) * Math.Sin(angDist) + Math.Sin(phi) * Math.Cos(angDist));
 
-      // The spherical formula calls for sin(phi)*sin(phi2) here; this uses sin(phi) twice.
-      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist)*Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi)*Math.Sin(phi));
-      theta2 = (theta + y + GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
+      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist)*Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi)*Math.Sin(phi2));
+      theta2 = (theta + y + 3 * GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
 
       phi2 = phi2 / DegreesToRadians;
       theta2 = theta2 / DegreesToRadians;
@@ -952,8 +952,8 @@ namespace FixedRoute
 
       phi2 = Math.Asin(Math.Cos(brngR) * Math.Cos(phi) * Math.Sin(angDist) + Math.Sin(phi) * Math.Cos(angDist));
 
-      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist) * Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi) * Math.Sin(phi));
-      theta2 = (theta + y + GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
+      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist) * Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi) * Math.Sin(phi2));
+      theta2 = (theta + y + 3 * GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
 
       phi2 = phi2 / DegreesToRadians;
       theta2 = theta2 / DegreesToRadians;
@@ -988,8 +988,8 @@ namespace FixedRoute
 
       phi2 = Math.Asin(Math.Cos(brngR) * Math.Cos(phi) * Math.Sin(angDist) + Math.Sin(phi) * Math.Cos(angDist));
 
-      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist) * Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi) * Math.Sin(phi));
-      theta2 = (theta + y + GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
+      y = Math.Atan2(Math.Sin(brngR) * Math.Sin(angDist) * Math.Cos(phi), Math.Cos(angDist) - Math.Sin(phi) * Math.Sin(phi2));
+      theta2 = (theta + y + 3 * GeoPoint.dpi) % (2 * GeoPoint.dpi) - GeoPoint.dpi;
 
       phi2 = phi2 / DegreesToRadians;
       theta2 = theta2 / DegreesToRadians;

@@ -79,14 +79,14 @@ namespace FixedRoute
     {
         public int Compare(NearbySegmentResult x, NearbySegmentResult y)
         {
-            return Convert.ToInt32(x.DistanceToRoadBoundary - y.DistanceToRoadBoundary);
+            return x.DistanceToRoadBoundary.CompareTo(y.DistanceToRoadBoundary);
         }
     }
     internal class NearbySegment_SortByAngleVariance : IComparer<NearbySegmentResult>
     {
         public int Compare(NearbySegmentResult x, NearbySegmentResult y)
         {
-            return Convert.ToInt32(x.AngleVariance - y.AngleVariance);
+            return x.AngleVariance.CompareTo(y.AngleVariance);
         }
     }
     internal class NearbySegment_SortBySegmentIndex : IComparer<NearbySegmentResult>
