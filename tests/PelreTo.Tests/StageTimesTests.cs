@@ -127,6 +127,7 @@ namespace PelreTo.Tests
 
             File.WriteAllLines(Phone.StageTimesFile, File.ReadAllLines(Phone.StageTimesFile).Take(10));
             Assert.Equal(HourAgo, Reloaded(0).start);
+            Assert.Equal(Globals.AllStageLengthsAndTimes[19].StartTime, Globals.AllStageLengthsAndTimes[19].FinishTime);
         }
 
         [Fact]

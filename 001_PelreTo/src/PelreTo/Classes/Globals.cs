@@ -151,6 +151,7 @@ namespace PelreTo.Classes
 
                 AllStageLengthsAndTimes.Clear();
                 CurrentStageProgressData split;
+                long nativeNow = DateTime.Now.ToFileTime();
 
                 using StreamReader streamReader = new StreamReader(myFile);
 
@@ -159,7 +160,7 @@ namespace PelreTo.Classes
                 // CreateStageTimesDataFile writes it, so the list still holds all 20 stages.
                 for (int loop = 0; loop < 20; loop++)
                 {
-                    string str = streamReader.ReadLine() ?? DateTime.Now.ToFileTime() + "," + DateTime.Now.ToFileTime() + ",false";
+                    string str = streamReader.ReadLine() ?? nativeNow + "," + nativeNow + ",false";
                     // A line holding the literal text "null" skips that stage. Later stages then
                     // land at lower list positions than their line numbers.
                     if (str != "null")
