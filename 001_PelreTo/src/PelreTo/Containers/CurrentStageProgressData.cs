@@ -84,16 +84,8 @@ namespace PelreTo.Containers
                 if (pace <= 0)
                     return "99:99";
 
-                double min = Math.Truncate(pace);
-                double sec = Math.Round((pace - min) * 60, 0);
                 // Seconds that round up to 60 carry to the next minute: 6.999 gives "7:00".
-                if (sec == 60)
-                {
-                    min += 1;
-                    sec = 0;
-                }
-
-                return min.ToString("##0") + ":" + sec.ToString("00");
+                return Classes.Helpers.MinutesAndSecondsPerMile(pace);
             }
         }
         // Return average pace in minutes per mile 
@@ -120,15 +112,7 @@ namespace PelreTo.Containers
                 if (pace <= 0 || double.IsInfinity(pace) || double.IsNaN(pace))
                     return "99:99";
 
-                double min = Math.Truncate(pace);
-                double sec = Math.Round((pace - min) * 60, 0);
-                if (sec == 60)
-                {
-                    min += 1;
-                    sec = 0;
-                }
-
-                return min.ToString("##0") + ":" + sec.ToString("00");
+                return Classes.Helpers.MinutesAndSecondsPerMile(pace);
             }
         }
 
