@@ -27,7 +27,7 @@ namespace RouteGeometry.SystemBase
 
             string coordText = lineString.Value.Trim();
             List<RoutePoint> coordinates = new();
-            List<LatLon> doubles= new();
+            List<LatLon> latLons= new();
 
             // Coordinate tuples may be split by any whitespace, including line breaks and tabs.
             foreach (var coord in coordText.Split(new[] { '\n', ' ', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries))
@@ -46,7 +46,7 @@ namespace RouteGeometry.SystemBase
                     if (lon > maxLon) maxLon = lon;
 
                     LatLon latlon = new LatLon(lat, lon);
-                    doubles.Add(latlon);
+                    latLons.Add(latlon);
 
 
 
@@ -54,7 +54,7 @@ namespace RouteGeometry.SystemBase
             }
             double estimatedLat = (minLat + maxLat) / 2;
             double estimatedLon = (minLon + maxLon) / 2;
-            return doubles;
+            return latLons;
         }
 
         public static List<Stage> ParseKmlStagesFromString(string fileContent)

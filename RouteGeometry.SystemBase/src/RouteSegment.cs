@@ -55,10 +55,10 @@ namespace RouteGeometry.SystemBase
             t = Math.Max(0, Math.Min(1, t));
             double projX = A.X + t * dx;
             double projY = A.Y + t * dy;
-            var diffY= p.X - projX;
-            var diffX= p.Y - projY;
+            var diffX= p.X - projX;
+            var diffY= p.Y - projY;
 
-            return Math.Sqrt(diffY * diffY + diffX * diffX);
+            return Math.Sqrt(diffX * diffX + diffY * diffY);
         }
 
         public double OffsetAlongSegment(RoutePoint p)

@@ -46,20 +46,20 @@ namespace RouteGeometry.SystemBase
                 (dx, dy) = (dx / deltaMeters, dy / deltaMeters);
 
                 // perpendicular to the direction
-                (double fakeDx, double fakeDy) = (-dy, dx);
+                (double perpDx, double perpDy) = (-dy, dx);
 
                 // scale the perpendicular to half the rectangle width
-                (fakeDx, fakeDy) = (fakeDx * halfRectangleWidth, fakeDy * halfRectangleWidth);
+                (perpDx, perpDy) = (perpDx * halfRectangleWidth, perpDy * halfRectangleWidth);
 
                 // calculate min/max x,y coords of the corners on both sides of A and B
-                double maxAx = Math.Max(routeSegment.A.X + fakeDx, routeSegment.A.X - fakeDx);
-                double minAx = Math.Min(routeSegment.A.X + fakeDx, routeSegment.A.X - fakeDx);
-                double maxAy = Math.Max(routeSegment.A.Y + fakeDy, routeSegment.A.Y - fakeDy);
-                double minAy = Math.Min(routeSegment.A.Y + fakeDy, routeSegment.A.Y - fakeDy);
-                double maxBx = Math.Max(routeSegment.B.X + fakeDx, routeSegment.B.X - fakeDx);
-                double minBx = Math.Min(routeSegment.B.X + fakeDx, routeSegment.B.X - fakeDx);
-                double maxBy = Math.Max(routeSegment.B.Y + fakeDy, routeSegment.B.Y - fakeDy);
-                double minBy = Math.Min(routeSegment.B.Y + fakeDy, routeSegment.B.Y - fakeDy);
+                double maxAx = Math.Max(routeSegment.A.X + perpDx, routeSegment.A.X - perpDx);
+                double minAx = Math.Min(routeSegment.A.X + perpDx, routeSegment.A.X - perpDx);
+                double maxAy = Math.Max(routeSegment.A.Y + perpDy, routeSegment.A.Y - perpDy);
+                double minAy = Math.Min(routeSegment.A.Y + perpDy, routeSegment.A.Y - perpDy);
+                double maxBx = Math.Max(routeSegment.B.X + perpDx, routeSegment.B.X - perpDx);
+                double minBx = Math.Min(routeSegment.B.X + perpDx, routeSegment.B.X - perpDx);
+                double maxBy = Math.Max(routeSegment.B.Y + perpDy, routeSegment.B.Y - perpDy);
+                double minBy = Math.Min(routeSegment.B.Y + perpDy, routeSegment.B.Y - perpDy);
 
                 // This is the axis-aligned box around the four corners, so on a diagonal segment
                 // it covers more than the rotated rectangle.
@@ -84,10 +84,10 @@ namespace RouteGeometry.SystemBase
         public bool ContainsPoint(RoutePoint p)
         {
             bool result = false;
-            double lat = p.X;
-            double lon = p.Y;
+            double x = p.X;
+            double y = p.Y;
             // The comparison is inclusive, so points on the edge count as inside.
-            if (lat >= this.MinX && lat <= this.MaxX && lon >= this.MinY && lon <= this.MaxY)
+            if (x >= this.MinX && x <= this.MaxX && y >= this.MinY && y <= this.MaxY)
             {
                 result = true;
             }
