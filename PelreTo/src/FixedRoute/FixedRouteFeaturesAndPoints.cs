@@ -177,7 +177,7 @@ namespace FixedRoute
    ms.Heading = frps.BearingFromThisTo(frpe);
    // Time in seconds from miles and miles per hour. Example: 0.5 mi at 10 mph gives 3600 * 0.05 =
    // 180 s. A SpeedMph of zero gives infinity.
-   ms.Seconds = 3600 * (ms.LengthInMiles / ms.SpeedMph);
+   ms.Seconds = Constants.SECONDS_PER_HOUR * (ms.LengthInMiles / ms.SpeedMph);
    // Holds Turns.Count at the time the segment is added, so the segment points at the next turn to
    // be added after it. That turn has not been added yet.
    ms.TurnListIndex = nTurnIndex;
@@ -264,7 +264,7 @@ namespace FixedRoute
    dLength = dLength / dSegments;
    dBearing = startPoint.BearingFromThisTo(endPoint);
 
-   startPt = (FixedRoutePoint)startPoint.Clone();
+   startPt = startPoint.Clone();
    // Runs nSegments - 1 times, walking along the start-to-end bearing. The last piece is added
    // after the loop so that it ends exactly on the given end point, not on a computed point that
    // may have drifted.
@@ -937,14 +937,13 @@ namespace FixedRoute
   public double Get_SecondsToTurn(double latitude,double longitude,int segmentIndex)
   {
    double r = 0;
-   // Despite its name, this holds miles per second: mph / 3600.
-   double milesPerHour = Get_Segment(segmentIndex).SpeedMph / 3600;
+   double milesPerSecond = Get_Segment(segmentIndex).SpeedMph / Constants.SECONDS_PER_HOUR;
    int nTurnIndex = Get_Segment(segmentIndex).TurnListIndex;
    int nTurnSegment = Get_Turn(nTurnIndex).SegmentIndex;
 
    // within segment index so add segment distance to beginning of next segment
-   r = Get_DistanceFromNearestPointOnLineToEndpointInMeters(latitude,longitude,segmentIndex) * 0.000621371192237334;  //convert to miles
-   r = r / milesPerHour;
+   r = Get_DistanceFromNearestPointOnLineToEndpointInMeters(latitude,longitude,segmentIndex) * GeoPoint.METER_TO_MILE;  //convert to miles
+   r = r / milesPerSecond;
 
    // Add all segments between this point and the turn
    if (nTurnSegment > segmentIndex)
@@ -966,12 +965,12 @@ namespace FixedRoute
   public double Get_SecondsToDestination(double latitude,double longitude,int segmentIndex)
   {
    double r = 0;
-   double milesPerHour = Get_Segment(segmentIndex).SpeedMph / 3600;
+   double milesPerSecond = Get_Segment(segmentIndex).SpeedMph / Constants.SECONDS_PER_HOUR;
    int nSegmentEnd = Segments.Count - 1;
 
    // within segment index so add segment distance to beginning of next segment
-   r = Get_DistanceFromNearestPointOnLineToEndpointInMeters(latitude,longitude,segmentIndex) * 0.000621371192237334;  //convert to miles
-   r = r / milesPerHour;
+   r = Get_DistanceFromNearestPointOnLineToEndpointInMeters(latitude,longitude,segmentIndex) * GeoPoint.METER_TO_MILE;  //convert to miles
+   r = r / milesPerSecond;
 
    // Add all segments between this point and the destination
    if (nSegmentEnd > segmentIndex)
@@ -1055,7 +1054,7 @@ namespace FixedRoute
    double dAngle2 = 90 - dVarianceAbs;
    // Distance to the end point times cos(90 - angle), which is the same as times sin(angle).
    // Example: 20 m at 30 degrees gives 10 m.
-   dAngle = Math.Cos(0.017453292519943295 * dAngle2) * nDistance;
+   dAngle = Math.Cos(Constants.DEGREES_TO_RADIANS * dAngle2) * nDistance;
 
    return dAngle;
   }
@@ -1084,7 +1083,7 @@ namespace FixedRoute
     returnValue = rsPoint.DistanceToInMeters(latitude,longitude);
     // Perpendicular offset equals the distance to the chosen end point times the sine of the angle
     // there. Example: 20 m at 30 degrees gives 10 m.
-    returnValue = returnValue * Math.Sin(0.017453292519943295 * dAngle);
+    returnValue = returnValue * Math.Sin(Constants.DEGREES_TO_RADIANS * dAngle);
    }
    else
    {
@@ -1100,7 +1099,7 @@ namespace FixedRoute
 
    // Subtracts the segment's own road half-width, so the result is the distance outside the road
    // edge and can be negative.
-   returnValue = returnValue - Convert.ToDouble(Segments[segmentIndex].DistanceToRoadBoundaryInMeters);
+   returnValue = returnValue - Segments[segmentIndex].DistanceToRoadBoundaryInMeters;
 
    return returnValue;
   }

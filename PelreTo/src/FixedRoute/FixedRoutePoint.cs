@@ -249,7 +249,7 @@ namespace FixedRoute
         {
             double x = (longitude - this.Longitude) * this.CosineConstant;
             double y = latitude - this.Latitude;
-            double hyp = (double)System.Math.Sqrt(x * x + y * y) * METERS_PER_DEGREE;
+            double hyp = System.Math.Sqrt(x * x + y * y) * METERS_PER_DEGREE;
 
             return hyp;
         }
@@ -262,7 +262,7 @@ namespace FixedRoute
         {
             double x = (longitude - this.Longitude) * this.CosineConstant;
             double y = latitude - this.Latitude;
-            double hyp = (double)System.Math.Sqrt(x * x + y * y) * MILES_PER_DEGREE;
+            double hyp = System.Math.Sqrt(x * x + y * y) * MILES_PER_DEGREE;
 
             return hyp;
         }

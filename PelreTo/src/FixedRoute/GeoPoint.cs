@@ -456,9 +456,9 @@ namespace FixedRoute
     public double Distance(GeoPoint toPoint)
     {
       //Simple Pythagorean distance formula
-      double clen = (toPoint.DecimalLongitude - this.m_DecimalLon) * System.Math.Cos(3.141592653589793 * this.m_DecimalLat / 180);
+      double clen = (toPoint.DecimalLongitude - this.m_DecimalLon) * System.Math.Cos(dpi * this.m_DecimalLat / 180);
       double clat = toPoint.DecimalLatitude - this.m_DecimalLat;
-      return System.Math.Sqrt(clen * clen + clat * clat) * 24859.81866 / 360f;
+      return System.Math.Sqrt(clen * clen + clat * clat) * EarthCircumferenceMI / 360f;
     }
     public double DistanceToLine(GeoPoint startPoint, GeoPoint endPoint, UnitOfMeasure units)
     {
@@ -494,10 +494,10 @@ namespace FixedRoute
     /// </summary>
     public double Bearing(double latitude, double longitude)
     {
-      double clen = (NmeaToDecimal(longitude) - this.m_DecimalLon) * System.Math.Cos(3.141592653589793 * this.m_DecimalLat / 180); ;
+      double clen = (NmeaToDecimal(longitude) - this.m_DecimalLon) * System.Math.Cos(dpi * this.m_DecimalLat / 180); ;
       double clat = NmeaToDecimal(latitude) - this.m_DecimalLat;
       double cbrg = 0f;
-      try { cbrg = (90 - 180 * System.Math.Atan2(clat, clen) / 3.141592653589793); }
+      try { cbrg = (90 - 180 * System.Math.Atan2(clat, clen) / dpi); }
       catch (Exception) { return -1f; }
       while (cbrg < 0)
       {

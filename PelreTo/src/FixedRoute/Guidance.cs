@@ -98,13 +98,7 @@ namespace FixedRoute
 			if (NewTurnInformation == null)
 				return;
 
-			double distanceToManuever = (double)distanceToTurnManeuver;
-			double timeToManuever = (double)secondsToTurnManeuver;
-			double distanceToDest = (double)distanceToDestination;
-			double timeToDest = (double)secondsToDestination;
-			double distanceToOrigin_Local = distanceToOrigin;
-
-			OnNewTurnInformation(new NewTurnInformationEventArgs(distanceToManuever, timeToManuever, distanceToDest, timeToDest, distanceToOrigin_Local, turnIndex, turnIndexChanged));
+			OnNewTurnInformation(new NewTurnInformationEventArgs(distanceToTurnManeuver, secondsToTurnManeuver, distanceToDestination, secondsToDestination, distanceToOrigin, turnIndex, turnIndexChanged));
 		}
 
 		/// <summary>
@@ -378,7 +372,7 @@ namespace FixedRoute
 
 			distance = frd.Get_DistanceToTurnInMeters(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
 			// Example: 1609.344 m becomes 1.0 mile.
-			distance = (double)distance * METER_TO_MILE;
+			distance = distance * METER_TO_MILE;
 			seconds = frd.Get_SecondsToTurn(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
 
 		}
@@ -389,7 +383,7 @@ namespace FixedRoute
 
 
 			distance = frd.Get_DistanceToDestinationInMeters(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
-			distance = (double)distance * METER_TO_MILE;
+			distance = distance * METER_TO_MILE;
 
 			seconds = frd.Get_SecondsToDestination(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
 		}
@@ -399,7 +393,7 @@ namespace FixedRoute
 			FixedRouteFeaturesAndPoints frd = this.FixedRouteData;
 
 			distance = frd.Get_DistanceToOriginInMeters(point.DecimalLatitude, point.DecimalLongitude, segmentIndex);
-			distance = (double)distance * METER_TO_MILE;
+			distance = distance * METER_TO_MILE;
 		}
 
 		/// <summary>
@@ -532,7 +526,7 @@ namespace FixedRoute
 						distanceFromCurrentToEndPoint = frCurrentPt.DistanceToInMeters(frEndPt);
 
 						//distanceMoved is in meters
-						distanceMoved = ((speedMph * numberOfSeconds) / 3600) * MILE_TO_METER;
+						distanceMoved = ((speedMph * numberOfSeconds) / Constants.SECONDS_PER_HOUR) * MILE_TO_METER;
 
 						// When the step would reach or pass the end point, the vehicle stops
 						// exactly at it; the leftover distance is not carried into the next

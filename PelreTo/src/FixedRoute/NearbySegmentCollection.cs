@@ -93,7 +93,7 @@ namespace FixedRoute
     {
         public int Compare(NearbySegmentResult x, NearbySegmentResult y)
         {
-            return Convert.ToInt32(x.SegmentIndex - y.SegmentIndex);
+            return x.SegmentIndex - y.SegmentIndex;
         }
     }
 }

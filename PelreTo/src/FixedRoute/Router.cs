@@ -82,8 +82,6 @@ namespace FixedRoute
 			updateLocationResult.IsFirstUpdate = false;
 
 
-			double latitudeInNmea = 0;
-			double longitudeInNmea = 0;
 			FixedRoutePoint frpt = new FixedRoutePoint();
 			int closestSegmentIndex = 0;
 
@@ -91,13 +89,7 @@ namespace FixedRoute
 			{
 				int millisecondsAtStart = Environment.TickCount;
 
-				latitudeInNmea = latitude;
-				longitudeInNmea = longitude;
-
-				double dlat = FixedRoutePoint.DecimalToNmea(latitudeInNmea);
-				double dlon = FixedRoutePoint.DecimalToNmea(longitudeInNmea);
-
-				frpt = new FixedRoutePoint(latitudeInNmea, longitudeInNmea);
+				frpt = new FixedRoutePoint(latitude, longitude);
 				closestSegmentIndex = 0;
 				double minDist = 1000;
 				VehicleMovementResult vehicleMovement = new VehicleMovementResult();
