@@ -349,25 +349,24 @@ namespace PelreTo
             bool result = false;
 
             var nameSpace = GetNameSpace();
-            var nameSpace1 = Globals.GetNameSpace();
-            var resourceFileName = "Resources.Files";
-            var resourceFileAndPath = "PRIVETORoute.frd";
+            var resourceFolder = "Resources.Files";
+            var resourceFileName = "PRIVETORoute.frd";
 
             // Manifest resource names are the default namespace plus the folder path with dots,
             // then the file name, e.g. "PelreTo.Resources.Files.PRIVETORoute.frd".
-            string resourcePath1 = nameSpace + "." + resourceFileName + "." + resourceFileAndPath;
-            string textData1;
+            string resourcePath = nameSpace + "." + resourceFolder + "." + resourceFileName;
+            string textData;
 
             // GetManifestResourceStream returns null for an unknown name, and the StreamReader
             // constructor then throws ArgumentNullException.
-            using (Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourcePath1))
+            using (Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourcePath))
             using (var reader = new StreamReader(stream))
             {
                 // Only reads the first line when the resource is over 10000 bytes. The result is
                 // never set to true, so this method always returns false.
                 if (reader.BaseStream.Length > 10000)
                 {
-                    textData1 = reader.ReadLine();
+                    textData = reader.ReadLine();
                 }
                 reader.Close();
             }
@@ -378,8 +377,7 @@ namespace PelreTo
 
         public string GetNameSpace()
         {
-            var x = GetType().Namespace.ToString();
-            return x;
+            return GetType().Namespace;
 
         }
 

@@ -341,11 +341,10 @@ public class FollowRunnerActivity : AppCompatActivity
 		var latitude = geoPoint.DecimalLatitude;
 		var longitude = geoPoint.DecimalLongitude;
 		double? heading = geoPoint.Heading;
-		// DateTime.Now is local time even though the variable is named utcTime.
-		var utcTime = DateTime.Now;
+		var localTime = DateTime.Now;
 
 		CurrentStageProgressData _CurrentStageProgressData = 
-			Globals.UpdateRouteEngineLocation(teamName, latitude, longitude, heading, utcTime);
+			Globals.UpdateRouteEngineLocation(teamName, latitude, longitude, heading, localTime);
 
 		if (_CurrentStageProgressData.IsOffRoute)
 		{
@@ -368,10 +367,10 @@ public class FollowRunnerActivity : AppCompatActivity
 		var latitude = geoPoint.DecimalLatitude;
 		var longitude = geoPoint.DecimalLongitude;
 		double? heading = geoPoint.Heading;
-		var utcTime = DateTime.Now;
+		var localTime = DateTime.Now;
 
 		CurrentStageProgressData _CurrentStageProgressData =
-			Globals.UpdateRouteEngineLocation(teamName, latitude, longitude, heading, utcTime);
+			Globals.UpdateRouteEngineLocation(teamName, latitude, longitude, heading, localTime);
 
 		_CurrentStageProgressData.StartTime = startTime;
 

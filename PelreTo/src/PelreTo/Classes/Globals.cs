@@ -155,10 +155,10 @@ namespace PelreTo.Classes
 
                 using StreamReader streamReader = new StreamReader(myFile);
 
-                // The loop always reads 20 lines, matching the fixed 20 that SaveStageTimes
-                // writes. A line that a shorter file lacks reads as a fresh stage, as
-                // CreateStageTimesDataFile writes it, so the list still holds all 20 stages.
-                for (int loop = 0; loop < 20; loop++)
+                // The loop always reads StageCount lines, as many as SaveStageTimes writes. A line
+                // that a shorter file lacks reads as a fresh stage, as CreateStageTimesDataFile
+                // writes it, so the list still holds all 20 stages.
+                for (int loop = 0; loop < StageCount; loop++)
                 {
                     string str = streamReader.ReadLine() ?? nativeNow + "," + nativeNow + ",false";
                     // A line holding the literal text "null" skips that stage. Later stages then
@@ -233,7 +233,7 @@ namespace PelreTo.Classes
             // Writes all stage lengths and times to file, one line-per-stage.
             using StreamWriter streamWriter = new StreamWriter(Path.Combine(ApplicationFolder, stageTimesfile));
 
-            for (int loop = 0; loop < 20; loop++)
+            for (int loop = 0; loop < StageCount; loop++)
             {
                 nativeStartTime = AllStageLengthsAndTimes[loop].StartTime.ToFileTime().ToString();
                 nativeFinishTime = AllStageLengthsAndTimes[loop].FinishTime.ToFileTime().ToString();
@@ -259,7 +259,7 @@ namespace PelreTo.Classes
         {
             StreamWriter streamWriter = new StreamWriter(Path.Combine(ApplicationFolder, StageTimesDataFile));
 
-            for (int loop = 0; loop < 20; loop++)
+            for (int loop = 0; loop < StageCount; loop++)
             {
                 var nativeStartTime = DateTime.Now.ToFileTime().ToString();
 
@@ -275,7 +275,7 @@ namespace PelreTo.Classes
         {
             StreamWriter streamWriter = new StreamWriter(Path.Combine(ApplicationFolder, StageTimesDataBackupFile));
 
-            for (int loop = 0; loop < 20; loop++)
+            for (int loop = 0; loop < StageCount; loop++)
             {
                 var nativeStartTime = DateTime.Now.ToFileTime().ToString();
 
@@ -572,9 +572,6 @@ namespace PelreTo.Classes
         // The RouteEngine caluculates the mileages of each stage. This method updates the stage lengths from the route engine.
         public static void UpdateStageLengthsFromRouteEngine()
         {
-            int stages = StageLengths.Count;
-            int infos = _RouteEngine.StageRouteInfos.Count;
-
             // Reassign based on the route engine's stage infos
             for (int loop = 0; loop < StageLengths.Count; loop++)
             {
@@ -655,8 +652,6 @@ namespace PelreTo.Classes
 
 	                // Get the start time for the corresponding stage and teamId
                     retval.StartTime = AllStageLengthsAndTimes[stageIndex].StartTime;
-
-                    var distanceToStageEnd = stageOfCurrentPoint.DistanceToStageEndMiles;
 
                     // StageIndex counts stages from 1, as LoadStageTimes and StageName do.
                     retval.StageIndex = stageIndex + 1;

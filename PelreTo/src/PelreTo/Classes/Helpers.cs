@@ -258,8 +258,6 @@ namespace PelreTo.Classes
 				dialog.SetTitle(title);
 				dialog.SetMessage(message);
 
-				char[] ok = "ok".ToCharArray();
-
 				dialog.SetButton("   OK   ", Dialog_OkClicked);
 				dialog.SetButton2(" Cancel ", Dialog_CancelClicked);
 
@@ -288,8 +286,6 @@ namespace PelreTo.Classes
 				var dialog = new AlertDialog.Builder(context).Create();
 				dialog.SetTitle(title);
 				dialog.SetMessage(message);
-
-				char[] ok = "ok".ToCharArray();
 
 				// The state is captured at construction and passed back unchanged when OK is
 				// pressed.

@@ -131,9 +131,7 @@ namespace PelreTo.Classes
             editBtn.Text = "Change Times " + (position + 1).ToString();
             finishBtn.Text = "Record Finish " + (position + 1).ToString();
 
-            int stageIndex = Items[position].StageIndex;
-
-            StageName.Text = Items[position].StageName.ToString();
+            StageName.Text = Items[position].StageName;
             StageStartView.Text = Items[position].StartTime.ToShortTimeString();
             StageFinishView.Text = Items[position].FinishTime.ToShortTimeString();
 
