@@ -260,36 +260,36 @@ namespace PelreTo.Activities
         }
         private void startSecondPlusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(startSecondTextView.Text);
-            m++;
+            int sec = Convert.ToInt32(startSecondTextView.Text);
+            sec++;
 
-            if (m > 59)
+            if (sec > 59)
             {
-                m = m - 60;
+                sec = sec - 60;
             }
-            if (m < 0)
+            if (sec < 0)
             {
-                m = m + 60;
+                sec = sec + 60;
             }
-            startSecondTextView.Text = m.ToString();
+            startSecondTextView.Text = sec.ToString();
         }
         /// <summary>
         /// Decrementing from 0 gives -1, which wraps to 23.
         /// </summary>
         private void startHourMinusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(startHourTextView.Text);
-            m--;
+            int hr = Convert.ToInt32(startHourTextView.Text);
+            hr--;
 
-            if (m < 0)
+            if (hr < 0)
             {
-                m = m + 24;
+                hr = hr + 24;
             }
-            if (m > 23)
+            if (hr > 23)
             {
-                m = m - 24;
+                hr = hr - 24;
             }
-            startHourTextView.Text = m.ToString();
+            startHourTextView.Text = hr.ToString();
         }
         /// <summary>
         /// Decrementing from 0 gives -1, which wraps to 59; the second check only subtracts when
@@ -312,18 +312,18 @@ namespace PelreTo.Activities
         }
         private void startSecondMinusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(startSecondTextView.Text);
-            m--;
+            int sec = Convert.ToInt32(startSecondTextView.Text);
+            sec--;
 
-            if (m < 0)
+            if (sec < 0)
             {
-                m = m + 60;
+                sec = sec + 60;
             }
-            if (m > 60)
+            if (sec > 60)
             {
-                m = m - 60;
+                sec = sec - 60;
             }
-            startSecondTextView.Text = m.ToString();
+            startSecondTextView.Text = sec.ToString();
         }
 
         /// <summary>
@@ -361,33 +361,33 @@ namespace PelreTo.Activities
         }
         private void finishSecondPlusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(finishSecondTextView.Text);
-            m++;
+            int sec = Convert.ToInt32(finishSecondTextView.Text);
+            sec++;
 
-            if (m > 59)
+            if (sec > 59)
             {
-                m = m - 60;
+                sec = sec - 60;
             }
-            if (m < 0)
+            if (sec < 0)
             {
-                m = m + 60;
+                sec = sec + 60;
             }
-            finishSecondTextView.Text = m.ToString();
+            finishSecondTextView.Text = sec.ToString();
         }
         private void finishHourMinusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(finishHourTextView.Text);
-            m--;
+            int hr = Convert.ToInt32(finishHourTextView.Text);
+            hr--;
 
-            if (m < 0)
+            if (hr < 0)
             {
-                m = m + 24;
+                hr = hr + 24;
             }
-            if (m > 23)
+            if (hr > 23)
             {
-                m = m - 24;
+                hr = hr - 24;
             }
-            finishHourTextView.Text = m.ToString();
+            finishHourTextView.Text = hr.ToString();
         }
         private void finishMinuteMinusBtnClicked(object sender, EventArgs e)
         {
@@ -406,18 +406,18 @@ namespace PelreTo.Activities
         }
         private void finishSecondMinusBtnClicked(object sender, EventArgs e)
         {
-            int m = Convert.ToInt32(finishSecondTextView.Text);
-            m--;
+            int sec = Convert.ToInt32(finishSecondTextView.Text);
+            sec--;
 
-            if (m < 0)
+            if (sec < 0)
             {
-                m = m + 60;
+                sec = sec + 60;
             }
-            if (m > 60)
+            if (sec > 60)
             {
-                m = m - 60;
+                sec = sec - 60;
             }
-            finishSecondTextView.Text = m.ToString();
+            finishSecondTextView.Text = sec.ToString();
         }
 
         /// <summary>
