@@ -286,7 +286,6 @@ namespace FixedRoute
 
             double lat2 = 0.0;
             double lon2 = 0.0;
-            double dlon = 0.0;
             double y = 0.0;
 
             double cosLat = System.Math.Cos(latRad);
@@ -302,11 +301,11 @@ namespace FixedRoute
             // Wraps the new longitude into the -π to π range. 3π rather than π keeps the remainder's
             // operand positive, so -3.2 rad wraps too. Example: 3.2 rad becomes (3.2 + 3π) % 2π - π,
             // which is about -3.083 rad.
-            dlon = ((lonRad + y + 3.0 * System.Math.PI) % (2.0 * System.Math.PI)) - System.Math.PI;
+            lon2 = ((lonRad + y + 3.0 * System.Math.PI) % (2.0 * System.Math.PI)) - System.Math.PI;
 
             lat2 *= RADIANS_TO_DEGREES;
-            dlon *= RADIANS_TO_DEGREES;
-            return new FixedRoutePoint(lat2, dlon);
+            lon2 *= RADIANS_TO_DEGREES;
+            return new FixedRoutePoint(lat2, lon2);
         }
 
         #endregion

@@ -118,8 +118,6 @@ public class HelpActivity : AppCompatActivity
 	/// </summary>
 	public void ReturnResult(bool ok, bool popToHome)
 	{
-		int ResultCode = 0;
-		string ResultMessage = string.Empty;
 		Intent resultIntent = new Intent();
 
 		if (ok == true) SetResult(Result.Ok, resultIntent);
