@@ -162,13 +162,13 @@ namespace FixedRoute
 
         public int TurnListIndex
         {
-            get => Convert.ToInt32(m_TurnListIndex);
+            get => m_TurnListIndex;
             set => m_TurnListIndex = Convert.ToUInt16(Math.Abs(value) & 0xFFFF); //ushort max = 65535
         }
 
         public double Heading
         {
-            get => Convert.ToDouble(m_Heading);
+            get => m_Heading;
             set
             {
                 // Example: 370 is stored as 10 and -30 as 330. The value is kept as a float, so
@@ -182,27 +182,27 @@ namespace FixedRoute
         }
         public int DistanceToRoadBoundaryInMeters
         {
-            get => Convert.ToInt32(m_DistanceToRoadBoundary);
+            get => m_DistanceToRoadBoundary;
             set => m_DistanceToRoadBoundary = Convert.ToByte(Math.Abs(value) & 0x00FF); //byte max = 255
         }
         public double LengthInMeters
         {
-            get => Convert.ToDouble(m_Length);
+            get => m_Length;
             // A negative length is stored as its magnitude.
             set => m_Length = Math.Abs(Convert.ToSingle(value));
         }
         public double LengthInMiles
         {
-            get => Convert.ToDouble(m_Length) * METER_TO_MILE;
+            get => m_Length * METER_TO_MILE;
             // Example: 1 mile is stored as 1609.344 m.
             set => LengthInMeters = Math.Abs(value * MILE_TO_METER);
         }
         public double Seconds
         {
-            get => Convert.ToDouble(m_Seconds);
+            get => m_Seconds;
             set
             {
-                if (value < Convert.ToDouble(ushort.MaxValue))
+                if (value < ushort.MaxValue)
                     m_Seconds = Convert.ToUInt16(value);
                 else
                     m_Seconds = ushort.MaxValue;
@@ -210,15 +210,15 @@ namespace FixedRoute
         }
         public double SpeedMph
         {
-            get => Convert.ToDouble(m_SpeedMph);
+            get => m_SpeedMph;
             set
             {
                 // Speed is made positive and clamped to 255. Convert.ToByte rounds to the nearest
                 // whole number, with ties going to even, so 44.5 becomes 44 and 45.5 becomes 46.
                 value = Math.Abs(value);
-                if (value > Convert.ToDouble(byte.MaxValue))
+                if (value > byte.MaxValue)
                 {
-                    value = Convert.ToDouble(byte.MaxValue); //byte max = 255
+                    value = byte.MaxValue; //byte max = 255
                 }
                 m_SpeedMph = Convert.ToByte(value);
             }

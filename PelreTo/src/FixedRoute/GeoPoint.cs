@@ -800,7 +800,7 @@ namespace FixedRoute
           sign = 1.0f;
       }
 
-      double ll2 = cToDouble * Convert.ToDouble(ll);
+      double ll2 = cToDouble * ll;
 
       tnmea = Math.Abs(ll2);
 
@@ -1106,7 +1106,7 @@ namespace FixedRoute
     /// Binary units per degree: 2^27/180. cToDouble is its reciprocal, so the full ±180 range fits
     /// in an int.
     /// </summary>
-    static double cToBinary = System.Convert.ToDouble(two27) / System.Convert.ToDouble(180);
-    static double cToDouble = System.Convert.ToDouble(180) / System.Convert.ToDouble(two27);
+    static double cToBinary = two27 / 180.0;
+    static double cToDouble = 180.0 / two27;
   }
 }
