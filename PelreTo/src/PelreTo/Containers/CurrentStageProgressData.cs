@@ -1,4 +1,5 @@
 using System;
+using FixedRoute;
 
 namespace PelreTo.Containers
 {
@@ -67,7 +68,7 @@ namespace PelreTo.Containers
         {
             // Converts to miles per hour, then to minutes per mile. For example, 4 m/s gives
             // 4*3600/1609.3 ≈ 8.95 mph, and 60/8.95 ≈ 6.71 min/mile. An input of 0 gives infinity.
-            double result = metersPerSecond * 3600 / 1609.3;
+            double result = metersPerSecond * Constants.SECONDS_PER_HOUR / 1609.3;
 
             result = 60 / result;
 
